@@ -1,0 +1,1435 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Threading;
+using System.Windows.Input;
+using System.Windows.Interop;
+
+internal partial class Module1
+{
+	[FixedAddressValueType]
+	internal static int isUnloading;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State nativeInitState;
+
+	[FixedAddressValueType]
+	internal static bool isModuleInitialized;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State vtableInitState;
+
+	[FixedAddressValueType]
+	internal static int isUnloadHandlerActive;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State attributeInitState;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State appDomainInitState;
+
+	[FixedAddressValueType]
+	internal static uint __exit_list_size_app_domain;
+
+	[FixedAddressValueType]
+	internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+
+	[FixedAddressValueType]
+	internal static unsafe delegate*<void>* __onexitend_app_domain;
+
+	[FixedAddressValueType]
+	internal static unsafe void* lockHandle;
+
+	[FixedAddressValueType]
+	internal static int lockRefCount;
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* _getFiberPtrId();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void _amsg_exit(int p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void __security_init_cookie();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void Sleep(uint p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void ThrowModuleLoadException(string p0, Exception p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void ThrowModuleLoadException(string p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void ThrowModuleLoadFailure();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void ThrowNestedModuleLoadException(Exception p0, Exception p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void RegisterModuleUninitializer(EventHandler p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void _cexit();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* _encode_pointer(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* _decode_pointer(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* _encoded_null();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void terminate();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.locale.facet* ConstructFacet(std.locale.facet* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.al* CopyConstructString(std.al* p0, std.al* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void DestroyString(std.al* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sbyte* GetStringChars(std.al* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* @new(uint p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void delete(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void DeleteArray(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void EnterLockit(int p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void ExitLockit(int p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.exception* CopyException(std.exception* p0, std.exception* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void DestroyException(std.exception* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void abort();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe HINSTANCE__* IsolationAwarePrivatezltRgzbQhYRuNaQYRn(sbyte* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe HINSTANCE__* IsolationAwarePrivatezltRgzbQhYRuNaQYRJ(char* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe ushort IsolationAwareRegisterClassA(tagWNDCLASSA* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe HWND__* IsolationAwareCreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sstr* CopyConstructSstr(sstr* p0, sstr* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sstr* ConstructSstrFromString(sstr* p0, std.al* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void DestroySstr(sstr* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sbyte* GetSstrChars(sstr* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void DestroyMacInterface(CGUIMacInterface* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* DeleteMacInterface(CGUIMacInterface* p0, uint p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void DestroySongInterface(CGUISongInterface* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* DeleteSongInterface(CGUISongInterface* p0, uint p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.al* ConstructString(std.al* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.al* ConstructStringFromChars(std.al* p0, sbyte* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sbyte* AllocateStringBuffer(std.al* p0, std.al._Size_type_nosscl p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe uint GetStringLength(std.al* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void SetStringSize(std.al* p0, uint p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.dw* ConstructDw(std.dw* p0, sbyte* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void DestroyDw(std.dw* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sbyte* GetDwChars(std.dw* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sbyte* GetDwCharsConst(std.dw* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.al._Size_type_nosscl* ConstructSizeType(std.al._Size_type_nosscl* p0, uint p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe dy* CopyDy(dy* p0, dy* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int GetDyCount(dy* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sstr* GetDyItem(dy* p0, int p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe dz* CopyDz(dz* p0, dz* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int GetDzCount(dz* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe CBuzzMacInterface** GetDzItem(dz* p0, int p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe std.ec* CopyEc(std.ec* p0, std.ec* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern int _purecall();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe sbyte* GetExceptionWhat(std.exception* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int SetWindowPlacement(HWND__* p0, tagWINDOWPLACEMENT* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int GetWindowPlacement(HWND__* p0, tagWINDOWPLACEMENT* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int BringWindowToTop(HWND__* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int DefWindowProcA(HWND__* p0, uint p1, uint p2, int p3);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int GetWindowLongA(HWND__* p0, int p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int SetWindowLongA(HWND__* p0, int p1, int p2);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern double ceil(double p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* AllocateMemory(uint p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern int __CxxQueryExceptionSize();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int __CxxDetectRethrow(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* memcpy(void* p0, void* p1, uint p2);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe HWND__* CreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe ushort RegisterClassA(tagWNDCLASSA* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void OutputDebugStringA(sbyte* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe uint GetModuleFileNameW(HINSTANCE__* p0, char* p1, uint p2);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe uint GetFileAttributesW(char* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern uint GetVersion();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void SetLastError(uint p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern uint GetLastError();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe HINSTANCE__* GetModuleHandleW(char* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe HINSTANCE__* LoadLibraryW(char* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe HINSTANCE__* GetModuleHandleA(sbyte* p0);
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInDllMain()
+	{
+		int num;
+		// The value uint.MaxValue means that no loader call is in progress. Any other value means
+		// the code is running inside the loader callback.
+		if (Module1.__native_dllmain_reason == uint.MaxValue)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		return (byte)num != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInProcessAttach()
+	{
+		// A reason of 1 is process attach and a reason of 0 is process detach.
+		return (byte)((Module1.__native_dllmain_reason == 1u) ? 1 : 0) != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInProcessDetach()
+	{
+		return (byte)((Module1.__native_dllmain_reason == 0u) ? 1 : 0) != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInVcclrit()
+	{
+		int num;
+		if (Module1.__native_vcclrit_reason == uint.MaxValue)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		return (byte)num != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsSafeForManagedCode()
+	{
+		int num;
+		if (Module1.__native_dllmain_reason == uint.MaxValue)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)num == 0)
+		{
+			return true;
+		}
+		int num2;
+		if (Module1.__native_vcclrit_reason == uint.MaxValue)
+		{
+			num2 = 0;
+		}
+		else
+		{
+			num2 = 1;
+		}
+		if ((byte)num2 != 0)
+		{
+			return true;
+		}
+		int num3;
+		// While inside the loader callback, only reasons other than attach or detach count as safe
+		// for managed code.
+		if ((byte)((Module1.__native_dllmain_reason == 1u) ? 1 : 0) == 0 && (byte)((Module1.__native_dllmain_reason == 0u) ? 1 : 0) == 0)
+		{
+			num3 = 1;
+		}
+		else
+		{
+			num3 = 0;
+		}
+		return (byte)num3 != 0;
+	}
+
+	internal unsafe static int NoOpCallback(void* cookie)
+	{
+		// The argument is kept alive only so the callback has a body. It always returns 0.
+		GC.KeepAlive(int.MaxValue);
+		return 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInitializationNeeded()
+	{
+		int num;
+		// Initialization is needed if the first stage has not run yet, or if the second stage has
+		// not run and native startup is still uninitialized.
+		if (Module1.nj() && !Module1.gb || (Module1.nk() && !Module1.gd && Module1.__native_startup_state == __enative_startup_state.__uninitialized))
+		{
+			num = 1;
+		}
+		else
+		{
+			num = 0;
+		}
+		return (byte)num != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInitialized()
+	{
+		return Module1.gc;
+	}
+
+	internal static void ResetUnloadHandlerActive()
+	{
+		Module1.isUnloadHandlerActive = 0;
+	}
+
+	internal static void ResetUnloading()
+	{
+		Module1.isUnloading = 0;
+	}
+
+	internal static void ResetModuleInitialized()
+	{
+		Module1.isModuleInitialized = false;
+	}
+
+	internal static void ResetAttributeInitState()
+	{
+		Module1.attributeInitState = default(b.Progress.State);
+	}
+
+	internal static void ResetVtableInitState()
+	{
+		Module1.vtableInitState = default(b.Progress.State);
+	}
+
+	internal static void ResetAppDomainInitState()
+	{
+		Module1.appDomainInitState = default(b.Progress.State);
+	}
+
+	internal static void ResetNativeInitState()
+	{
+		Module1.nativeInitState = default(b.Progress.State);
+	}
+
+	internal unsafe static void InitializeDefaultAppDomain(b.LanguageSupport* e)
+	{
+		// The message is recorded before the work starts, so a failure in the work is reported
+		// with this text.
+		Module1.SetMessage((f*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		Module1.nn();
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void InitializeUninitializer(b.LanguageSupport* e)
+	{
+		Module1.SetMessage((f*)e, "The C++ module failed to load during registration for the unload events.\n");
+		Module1.RegisterModuleUninitializer(new EventHandler(Module1.DomainUnload));
+	}
+
+	internal static void UninitializeAppDomain()
+	{
+		Module1._app_exit_callback();
+	}
+
+	internal unsafe static int UninitializeDefaultDomain(void* cookie)
+	{
+		// The exit callbacks run first. The C runtime exit runs only if it was started, and after
+		// it runs the startup state returns to uninitialized so a later load can start again.
+		Module1._exit_callback();
+		Module1.gb = false;
+		if (Module1.gm)
+		{
+			Module1._cexit();
+			Module1.__native_startup_state = __enative_startup_state.__uninitialized;
+			Module1.gm = false;
+		}
+		Module1.gd = false;
+		return 0;
+	}
+
+	[PrePrepareMethod]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal static void DomainUnload(object source, EventArgs arguments)
+	{
+		// The handler does nothing unless it is active. The exchange lets only the first caller
+		// into the body, so a second unload event does not run the exit callbacks twice.
+		if (Module1.isUnloadHandlerActive != 0 && Interlocked.Exchange(ref Module1.isUnloading, 1) == 0)
+		{
+			// The counter is decremented before the exit callbacks run. Only the caller that takes
+			// it to zero runs the final shutdown after them.
+			bool flag = Interlocked.Decrement(ref Module1.ge) == 0;
+			Module1._app_exit_callback();
+			if (flag)
+			{
+				Module1.oe();
+			}
+		}
+	}
+
+	[DebuggerStepThrough]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal unsafe static void Cleanup(b.LanguageSupport* e, Exception innerException)
+	{
+		try
+		{
+			// This undoes the increment done in Initialize. The final shutdown runs only when this
+			// was the last reference.
+			bool num = Interlocked.Decrement(ref Module1.ge) == 0;
+			Module1.UninitializeAppDomain();
+			if (num)
+			{
+				Module1.oe();
+			}
+		}
+		catch (Exception ex)
+		{
+			// Wraps both the original load failure and the cleanup failure so that neither one is
+			// lost.
+			Module1.ThrowNestedModuleLoadException(innerException, ex);
+		}
+	}
+
+	[DebuggerStepThrough]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal unsafe static void Initialize(b.LanguageSupport* e)
+	{
+		// This flag records whether the counter was incremented, so a failure is only cleaned up
+		// when there is something to undo.
+		bool flag = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			// The message is set first, so any failure after this point reports a generic load
+			// error.
+			Module1.SetMessage((f*)e, "The C++ module failed to load.\n");
+			RuntimeHelpers.PrepareConstrainedRegions();
+			try
+			{
+			}
+			finally
+			{
+				Interlocked.Increment(ref Module1.ge);
+				flag = true;
+			}
+			Module1.ob(e);
+		}
+		catch (Exception ex)
+		{
+			if (flag)
+			{
+				Module1.Cleanup(e, ex);
+			}
+			// The stored message reflects the last stage that set one before the failure.
+			Module1.ThrowModuleLoadException(Module1.GetMessage((f*)e), ex);
+		}
+	}
+
+	internal unsafe static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* e)
+	{
+		Module1.AllocHandle((f*)e);
+		return e;
+	}
+
+	internal unsafe static void DestroyLanguageSupport(b.LanguageSupport* e)
+	{
+		Module1.FreeHandle((f*)e);
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static f* AllocHandle(f* e)
+	{
+		// The handle is allocated empty and its target is set later by SetMessage. The handle
+		// value is stored as a 32-bit int in the first four bytes of the native object, so this
+		// layout assumes a 32-bit process.
+		IntPtr value = (IntPtr)GCHandle.Alloc(null);
+		*(int*)e = value.ToInt32();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeHandle(f* e)
+	{
+		// This frees the handle and zeroes the slot. Calling it a second time would build a
+		// GCHandle from 0 and fail.
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static f* SetMessage(f* e, string t)
+	{
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Target = t;
+		return e;
+	}
+
+	internal unsafe static string GetMessage(f* e)
+	{
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		return (string)gchandle.Target;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static ValueType GetLockHandle()
+	{
+		// A null handle means no lock object exists yet, and the method returns null.
+		if (Module1.lockHandle != null)
+		{
+			IntPtr value = new IntPtr(Module1.lockHandle);
+			return GCHandle.FromIntPtr(value);
+		}
+		return null;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void SetLockObject(object value)
+	{
+		// The stored handle is cleared before the new lock object is recorded.
+		Module1.lockHandle = null;
+		Module1.os(value);
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsLockCreated()
+	{
+		return Module1.ot() != null;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void AddLockReference()
+	{
+		// The first reference creates the lock object and resets the count. Later calls only
+		// increment the count.
+		if (!Module1.IsLockCreated())
+		{
+			object value = new object();
+			Module1.lockHandle = null;
+			Module1.os(value);
+			Module1.lockRefCount = 0;
+		}
+		Module1.lockRefCount++;
+	}
+
+	[DebuggerStepThrough]
+	internal static void ReleaseLockReference()
+	{
+		// The count is not guarded against going below zero, so every release must pair with an
+		// earlier add.
+		Module1.lockRefCount--;
+		if (Module1.lockRefCount == 0)
+		{
+			Module1.ou();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static void EnterLock()
+	{
+		Monitor.Enter(Module1.ot());
+	}
+
+	[DebuggerStepThrough]
+	internal static void ExitLock()
+	{
+		Monitor.Exit(Module1.ot());
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool TryEnterLock()
+	{
+		bool result = false;
+		// Enters only if the lock exists. A false result means no lock was taken, and the caller
+		// must not exit.
+		if (Module1.IsLockCreated())
+		{
+			Monitor.Enter(Module1.ot());
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool TryExitLock()
+	{
+		bool result = false;
+		if (Module1.IsLockCreated())
+		{
+			Monitor.Exit(Module1.ot());
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool EnsureLock()
+	{
+		Module1.AddLockReference();
+		return Module1.IsLockCreated();
+	}
+
+	[DebuggerStepThrough]
+	internal static void ReleaseLock()
+	{
+		Module1.lockRefCount--;
+		if (Module1.lockRefCount == 0)
+		{
+			Module1.ou();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_m()
+	{
+		bool flag = true;
+		int result = 0;
+		// The 128-byte buffer holds 32 four-byte function pointers, which is why the list size is
+		// 32. The begin and end pointers are the same, so the list starts empty.
+		if (Module1.EnsureLock() == flag)
+		{
+			IntPtr intPtr = Marshal.AllocHGlobal(128);
+			Module1.gs = (delegate*<void>*)Module1._encode_pointer(intPtr.ToPointer());
+			Module1.gt = Module1.gs;
+			Module1.gq = 32u;
+			result = 1;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_app_domain()
+	{
+		bool flag = true;
+		if (Module1.EnsureLock() == flag)
+		{
+			IntPtr intPtr = Marshal.AllocHGlobal(128);
+			// The pointer is stored encoded. Readers must decode it before use.
+			Module1.__onexitbegin_app_domain = (delegate*<void>*)Module1._encode_pointer(intPtr.ToPointer());
+			Module1.__onexitend_app_domain = Module1.__onexitbegin_app_domain;
+			Module1.__exit_list_size_app_domain = 32u;
+		}
+		// This returns 1 even when the lock could not be ensured and no list was allocated.
+		return 1;
+	}
+
+	[SpecialName]
+	internal unsafe static std._Container_base_aux* AssignContainerBaseAux(std._Container_base_aux* e, std._Container_base_aux* g)
+	{
+		return e;
+	}
+
+	internal unsafe static sbyte* LogicErrorWhat(std.logic_error* e)
+	{
+		// The message string sits 12 bytes into the exception object, which matches the 32-bit
+		// layout this code assumes.
+		return Module1.GetStringChars((std.al*)((byte*)e + 12));
+	}
+
+	internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* e)
+	{
+		return Module1.GetStringChars((std.al*)((byte*)e + 12));
+	}
+
+	internal unsafe static void _AtModuleExit_m(delegate*<void> pf)
+	{
+		if (Module1._atexit_m_appdomain(pf) != 0)
+		{
+			// Failing to register a module exit callback is treated as fatal.
+			Module1.abort();
+		}
+	}
+
+	internal unsafe static std._Fac_node* ConstructFacNode(std._Fac_node* e, std._Fac_node* _Nextarg, std.locale.facet* _Facptrarg)
+	{
+		*(std._Fac_node**)e = _Nextarg;
+		*(std.locale.facet**)((byte*)e + 4) = _Facptrarg;
+		return e;
+	}
+
+	internal unsafe static void _Fac_tidy_m()
+	{
+		int num = 0;
+		bool flag = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			RuntimeHelpers.PrepareConstrainedRegions();
+			try
+			{
+			}
+			finally
+			{
+				// The lock is entered inside the finally block and the flag is set there, so the
+				// outer finally releases the lock only if it was actually taken.
+				Module1.EnterLockit(num);
+				flag = true;
+			}
+			// Nodes are unlinked one at a time under the lock. The list head is advanced before
+			// the current node is deleted, so the link is never read from freed memory.
+			while (Module1.ir != null)
+			{
+				std._Fac_node* ptr = Module1.ir;
+				Module1.ir = *(std._Fac_node**)ptr;
+				Module1.DeleteFacNode(ptr, 1u);
+			}
+		}
+		finally
+		{
+			if (flag)
+			{
+				Module1.ExitLockit(num);
+			}
+		}
+	}
+
+	internal unsafe static void* DeleteFacNode(std._Fac_node* e, uint g)
+	{
+		Module1.py(e);
+		// Bit 1 of the flags requests freeing the memory after destruction. Without it, the node
+		// is only destroyed.
+		if ((g & 1u) != 0u)
+		{
+			Module1.delete(e);
+		}
+		return e;
+	}
+
+	internal unsafe static void RegisterFacet(std.locale.facet* e)
+	{
+		// Cleanup is registered only when the list is empty, so the tidy routine is registered
+		// once for each fill of the list.
+		if (Module1.ir == null)
+		{
+			Module1._AtModuleExit_m(&Module1._Fac_tidy_m);
+		}
+		// Eight bytes holds one next pointer plus one facet pointer. A null allocation leaves the
+		// list head set to null.
+		std._Fac_node* ptr = (std._Fac_node*)Module1.@new(8u);
+		bool flag = false;
+		std._Fac_node* ir;
+		try
+		{
+			if (ptr == null)
+			{
+				ir = null;
+				flag = true;
+			}
+			else
+			{
+				*(std._Fac_node**)ptr = Module1.ir;
+				*(std.locale.facet**)((byte*)ptr + 4) = e;
+				ir = ptr;
+				flag = true;
+			}
+		}
+		finally
+		{
+			// The node is freed only if initialising it threw. On success, ownership passes to the
+			// list.
+			if (!flag)
+			{
+				Module1.delete(ptr);
+			}
+		}
+		Module1.ir = ir;
+	}
+
+	[SpecialName]
+	internal unsafe static std.bg* AssignBg(std.bg* e, std.bg* g)
+	{
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal static ModuleHandle GetThisModuleHandle()
+	{
+		return typeof(b.ThisModule).Module.ModuleHandle;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
+	{
+		ModuleHandle moduleHandle = Module1.GetThisModuleHandle();
+		// The function pointer value is treated as a metadata method token and resolved in this
+		// module to get the real entry point.
+		RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)(void*)methodToken);
+		IntPtr functionPointer = methodHandle.GetFunctionPointer();
+		return (delegate*<void*>)functionPointer.ToPointer();
+	}
+
+	internal unsafe static BuzzGUI.GUI* ConstructGui(BuzzGUI.GUI* e)
+	{
+		Module1.AllocGuiHandle((dx*)e);
+		return e;
+	}
+
+	internal unsafe static void DestroyGui(BuzzGUI.GUI* e)
+	{
+		Module1.FreeGuiHandle((dx*)e);
+	}
+
+	/// <summary>
+	/// Every CGUIMac helper below reads the same two slots: a machine GCHandle at byte offset 8 and
+	/// a parameter-window GCHandle at byte offset 12. Both offsets must match the native object
+	/// layout, or the handle read will be garbage.
+	/// </summary>
+	internal unsafe static void ShowParameterWindow(BuzzGUI.CGUIMac* e, [MarshalAs(UnmanagedType.U1)] bool show)
+	{
+		// This goes through AccessParamWnd with no null check, so a parameter window must already
+		// have been created for this machine.
+		Module1.AccessParamWnd((eb*)((nint)e + 12)).Show(show);
+	}
+
+	internal unsafe static void GetParameterWindowPlacement(BuzzGUI.CGUIMac* e, tagWINDOWPLACEMENT* wp)
+	{
+		WindowInteropHelper windowInteropHelper = null;
+		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow);
+		IntPtr handle = windowInteropHelper.Handle;
+		HWND__* p = (HWND__*)handle.ToPointer();
+		Module1.GetWindowPlacement(p, wp);
+	}
+
+	internal unsafe static void SetParameterWindowPlacement(BuzzGUI.CGUIMac* e, tagWINDOWPLACEMENT* wp)
+	{
+		WindowInteropHelper windowInteropHelper = null;
+		// The WPF window is shown before its handle is read, so the handle exists when the
+		// placement is applied.
+		Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow.Show();
+		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow);
+		IntPtr handle = windowInteropHelper.Handle;
+		HWND__* p = (HWND__*)handle.ToPointer();
+		Module1.SetWindowPlacement(p, wp);
+	}
+
+	internal unsafe static void IgnoreNotification(BuzzGUI.CGUIMac* e)
+	{
+	}
+
+	internal unsafe static void UpdateParameterValues(BuzzGUI.CGUIMac* e)
+	{
+		// Refreshing stops when there is no window or the window is hidden, so hidden windows cost
+		// nothing. The null check has to come first because the visibility test dereferences the
+		// window.
+		if (Module1.GetParamWnd((eb*)((nint)e + 12)) == null || !Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow.IsVisible)
+		{
+			return;
+		}
+		using (System.Collections.Generic.IEnumerator<BuzzGUI.Interfaces.IParameterGroup> enumerator = Module1.AccessMachine((ea*)((nint)e + 8)).ParameterGroups.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				BuzzGUI.Interfaces.IParameterGroup group = enumerator.Current;
+				using (System.Collections.Generic.IEnumerator<BuzzGUI.Interfaces.IParameter> enumerator2 = group.Parameters.GetEnumerator())
+				{
+					while (enumerator2.MoveNext())
+					{
+						BuzzGUI.Interfaces.IParameter ip = enumerator2.Current;
+						// This cast assumes every parameter exposed by the machine is the concrete
+						// BuzzGUI.Parameter type. Any other IParameter implementation throws
+						// InvalidCastException here.
+						BuzzGUI.Parameter pp = (BuzzGUI.Parameter)ip;
+						if (pp.propertyChanged != null)
+						{
+							// Raising "Value" with no new value makes bound controls read the
+							// current value again.
+							pp.propertyChanged(pp, new System.ComponentModel.PropertyChangedEventArgs("Value"));
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Adding and removing tracks both raise the same "TrackCount" notification, because listeners
+	/// only need the new count.
+	/// </summary>
+	internal unsafe static void NotifyTracksAdded(BuzzGUI.CGUIMac* e)
+	{
+		if (Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged != null)
+		{
+			Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged(Module1.GetMachine((ea*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
+		}
+	}
+
+	internal unsafe static void NotifyTracksRemoved(BuzzGUI.CGUIMac* e)
+	{
+		if (Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged != null)
+		{
+			Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged(Module1.GetMachine((ea*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
+		}
+	}
+
+	internal unsafe static void IgnoreOtherNotification(BuzzGUI.CGUIMac* e)
+	{
+	}
+
+	internal unsafe static void NotifyPresetsChanged(BuzzGUI.CGUIMac* e)
+	{
+		if (Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged != null)
+		{
+			Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged(Module1.GetMachine((ea*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("Presets"));
+		}
+	}
+
+	internal unsafe static void CreateParameterWindow(BuzzGUI.CGUIMac* e, HWND__* parent, int x, int y)
+	{
+		// This replaces the target of the existing handle at offset 12 and does not free it. That
+		// handle must have been allocated beforehand.
+		Module1.SetParamWnd((eb*)((nint)e + 12), new BuzzGUI.ManagedParamWnd(Module1.GetMachine((ea*)((nint)e + 8)), parent, x, y));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool HasParameterWindow(BuzzGUI.CGUIMac* e)
+	{
+		bool result;
+		if (Module1.GetParamWnd((eb*)((nint)e + 12)) != null)
+		{
+			result = true;
+		}
+		else
+		{
+			result = false;
+		}
+		return result;
+	}
+
+	internal unsafe static void UpdateParameterWindowMachine(BuzzGUI.CGUIMac* e)
+	{
+		if (Module1.GetParamWnd((eb*)((nint)e + 12)) != null)
+		{
+			// A new view model is built each time and assigned as DataContext, so bindings are
+			// reset against the current machine.
+			BuzzGUI.ParameterWindow.ParameterWindowVM parameterWindowVM = new BuzzGUI.ParameterWindow.ParameterWindowVM();
+			parameterWindowVM.Machine = Module1.GetMachine((ea*)((nint)e + 8));
+			Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow.DataContext = parameterWindowVM;
+		}
+	}
+
+	internal unsafe static void RemoveMachine(BuzzGUI.CGUIMac* pmac)
+	{
+		BuzzGUI.Global.buzz.song.Remove(pmac);
+	}
+
+	internal unsafe static CGUIMacInterface* AddMachine(BuzzGUI.CGUISong* e, CBuzzMacInterface* pbmi)
+	{
+		CGUIMacInterface* result = BuzzGUI.Global.buzz.song.AddMachine(pbmi);
+		return result;
+	}
+
+	internal unsafe static void NotifyLoopChanged(BuzzGUI.CGUISong* e)
+	{
+		// The host reports one loop change, so both loop-boundary properties are raised.
+		BuzzGUI.Global.buzz.song.OnPropertyChanged("LoopStart");
+		BuzzGUI.Global.buzz.song.OnPropertyChanged("LoopEnd");
+	}
+
+	internal unsafe static void SetParameterWindowPath(BuzzGUI.CBuzzGUI* e, sbyte* path)
+	{
+		BuzzGUI.Global.ParameterWindowPath = new string(path);
+	}
+
+	internal unsafe static void NotifyActiveViewChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("ActiveView");
+	}
+
+	internal unsafe static void NotifyBpmChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("BPM");
+	}
+
+	internal unsafe static void NotifyTpbChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("TPB");
+	}
+
+	internal unsafe static void NotifyMasterVolumeChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("MasterVolume");
+	}
+
+	internal unsafe static void NotifyPlayingChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("Playing");
+	}
+
+	internal unsafe static void NotifyRecordingChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("Recording");
+	}
+
+	internal unsafe static void NotifyLoopingChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("Looping");
+	}
+
+	internal unsafe static void NotifyAudioDeviceDisabledChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.buzz.OnPropertyChanged("AudioDeviceDisabled");
+	}
+
+	internal unsafe static void SetVUMeterLevel(BuzzGUI.CBuzzGUI* e, double l, double r)
+	{
+		// The pair is stored before the notification is raised, so listeners read the new left and
+		// right levels.
+		BuzzGUI.Global.buzz.vuMeterLevel = new BuzzGUI.Interfaces.Tuple<double, double>(l, r);
+		BuzzGUI.Global.buzz.OnPropertyChanged("VUMeterLevel");
+	}
+
+	internal unsafe static void InvalidateCommands(BuzzGUI.CBuzzGUI* e)
+	{
+		CommandManager.InvalidateRequerySuggested();
+	}
+
+	internal unsafe static void NotifyThemeChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		BuzzGUI.Global.app.ThemeChanged();
+		// The song can be null when no song is loaded. The application theme is still updated in
+		// that case.
+		if (BuzzGUI.Global.buzz.song != null)
+		{
+			BuzzGUI.Global.buzz.song.ThemeChanged();
+		}
+	}
+
+	internal unsafe static void NotifyPlayPositionChanged(BuzzGUI.CBuzzGUI* e)
+	{
+		// Position updates can arrive before the host object or song exists, so they are dropped
+		// until both are set.
+		if (BuzzGUI.Global.buzz == null || BuzzGUI.Global.buzz.song == null)
+		{
+			return;
+		}
+		BuzzGUI.Global.buzz.song.OnPropertyChanged("PlayPosition");
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static dx* AllocGuiHandle(dx* e)
+	{
+		// This is the same 32-bit handle-in-slot scheme as AllocHandle, applied to the GUI object.
+		IntPtr value = (IntPtr)GCHandle.Alloc(null);
+		*(int*)e = value.ToInt32();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeGuiHandle(dx* e)
+	{
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static dx* SetManagedGui(dx* e, BuzzGUI.ManagedGUI t)
+	{
+		dx* result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Target = t;
+		result = e;
+		return result;
+	}
+
+	internal unsafe static BuzzGUI.ManagedGUI GetManagedGui(dx* e)
+	{
+		BuzzGUI.ManagedGUI result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		result = (BuzzGUI.ManagedGUI)gchandle.Target;
+		return result;
+	}
+
+	internal unsafe static BuzzGUI.ManagedGUI AccessManagedGui(dx* e)
+	{
+		BuzzGUI.ManagedGUI result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		result = (BuzzGUI.ManagedGUI)gchandle.Target;
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static ea* AllocMachineHandle(ea* e)
+	{
+		IntPtr value = (IntPtr)GCHandle.Alloc(null);
+		*(int*)e = value.ToInt32();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeMachineHandle(ea* e)
+	{
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static ea* SetMachine(ea* e, BuzzGUI.Machine t)
+	{
+		ea* result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Target = t;
+		result = e;
+		return result;
+	}
+
+	internal unsafe static BuzzGUI.Machine GetMachine(ea* e)
+	{
+		BuzzGUI.Machine result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		result = (BuzzGUI.Machine)gchandle.Target;
+		return result;
+	}
+
+	internal unsafe static BuzzGUI.Machine AccessMachine(ea* e)
+	{
+		BuzzGUI.Machine result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		result = (BuzzGUI.Machine)gchandle.Target;
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static eb* AllocParamWndHandle(eb* e)
+	{
+		IntPtr value = (IntPtr)GCHandle.Alloc(null);
+		*(int*)e = value.ToInt32();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeParamWndHandle(eb* e)
+	{
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static eb* SetParamWnd(eb* e, BuzzGUI.ManagedParamWnd t)
+	{
+		eb* result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		gchandle.Target = t;
+		result = e;
+		return result;
+	}
+
+	internal unsafe static BuzzGUI.ManagedParamWnd GetParamWnd(eb* e)
+	{
+		BuzzGUI.ManagedParamWnd result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		result = (BuzzGUI.ManagedParamWnd)gchandle.Target;
+		return result;
+	}
+
+	internal unsafe static BuzzGUI.ManagedParamWnd AccessParamWnd(eb* e)
+	{
+		BuzzGUI.ManagedParamWnd result;
+		IntPtr value = new IntPtr(*(int*)e);
+		GCHandle gchandle = (GCHandle)value;
+		result = (BuzzGUI.ManagedParamWnd)gchandle.Target;
+		return result;
+	}
+}
