@@ -1221,6 +1221,17 @@ internal partial class Module1
 		BuzzGUI.Global.buzz.song.OnPropertyChanged("LoopEnd");
 	}
 
+	internal unsafe static BuzzGUI.CBuzzGUI* ConstructBuzzGUI(BuzzGUI.CBuzzGUI* e)
+	{
+		// The host calls this once, before any other CBuzzGUI function. UI-thread exceptions go to
+		// the error window from here on.
+		BuzzGUI.Global.app = new BuzzGUI.App();
+		BuzzGUI.Global.buzz = new BuzzGUI.Buzz();
+		BuzzGUI.Global.buzz.song = new BuzzGUI.Song();
+		System.Windows.Threading.Dispatcher.CurrentDispatcher.UnhandledException += new System.Windows.Threading.DispatcherUnhandledExceptionEventHandler(BuzzGUI.ExceptionHandler.Handler);
+		return e;
+	}
+
 	internal unsafe static void SetParameterWindowPath(BuzzGUI.CBuzzGUI* e, sbyte* path)
 	{
 		BuzzGUI.Global.ParameterWindowPath = new string(path);
