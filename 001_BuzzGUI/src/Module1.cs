@@ -1065,6 +1065,35 @@ internal partial class Module1
 		Module1.FreeGuiHandle((dx*)e);
 	}
 
+	internal unsafe static BuzzGUI.GUI* CreateManagedGui(BuzzGUI.GUI* e, HWND__* parent, float* mingain)
+	{
+		// The meter view ships inside the module. It is hosted as a child of the host's window and
+		// sized by its content; the timer reads the gain that the host shares through mingain.
+		Module1.ConstructGui(e);
+		System.Windows.Controls.UserControl uc;
+		using (System.IO.Stream stream = typeof(BuzzGUI.ManagedGUI).Assembly.GetManifestResourceStream("MeterView.xaml"))
+		{
+			uc = (System.Windows.Controls.UserControl)System.Windows.Markup.XamlReader.Load(stream);
+		}
+		BuzzGUI.ManagedGUI managedGui = new BuzzGUI.ManagedGUI(uc);
+		HwndSourceParameters parameters = new HwndSourceParameters("ManagedGUI");
+		parameters.ParentWindow = (IntPtr)parent;
+		parameters.WindowStyle = 0x50000000; // WS_CHILD | WS_VISIBLE
+		managedGui.HS = new HwndSource(parameters);
+		managedGui.HS.SizeToContent = System.Windows.SizeToContent.WidthAndHeight;
+		managedGui.HS.RootVisual = uc;
+		managedGui.mingain = mingain;
+		managedGui.StartTimer();
+		Module1.SetManagedGui((dx*)e, managedGui);
+		return e;
+	}
+
+	internal unsafe static void DestroyManagedGui(BuzzGUI.GUI* e)
+	{
+		Module1.AccessManagedGui((dx*)e).StopTimer();
+		Module1.DestroyGui(e);
+	}
+
 	/// <summary>
 	/// Every CGUIMac helper below reads the same two slots: a machine GCHandle at byte offset 8 and
 	/// a parameter-window GCHandle at byte offset 12. Both offsets must match the native object

@@ -1,3 +1,5 @@
+namespace BuzzGUI;
+
 internal class ManagedGUI
 {
 	public System.Windows.Interop.HwndSource HS;
