@@ -48,7 +48,7 @@ public unsafe class ModuleTests
 		Assert.Equal(34, calls.Count);
 		Assert.Equal("last", calls[0]);
 		Assert.Equal("first", calls[33]);
-		Assert.False(Module1.gd);
+		Assert.False(Module1.isNativeInitialized);
 		Assert.Equal(__enative_startup_state.__uninitialized, Module1.__native_startup_state);
 		Module1.DomainUnload(null, EventArgs.Empty);
 		Assert.Equal(34, calls.Count);
@@ -59,7 +59,7 @@ public unsafe class ModuleTests
 	[Fact]
 	public void FailingStageCleansUpAndThrowsItsMessageAndCause()
 	{
-		Module1.gd = false;
+		Module1.isNativeInitialized = false;
 		Module1.__native_startup_state = __enative_startup_state.__initializing;
 		b.LanguageSupport languageSupport;
 		Module1.ConstructLanguageSupport(&languageSupport);
@@ -75,7 +75,7 @@ public unsafe class ModuleTests
 		Module1.DestroyLanguageSupport(&languageSupport);
 		Assert.Equal("The C++ module failed to load while attempting to initialize the default appdomain.\n", error.Message);
 		Assert.IsType<InvalidOperationException>(error.InnerException);
-		Assert.Equal(1, Module1.ge);
+		Assert.Equal(1, Module1.initializedDomainCount);
 		Assert.True(Module1.__onexitbegin_app_domain == null);
 		Module1.DomainUnload(null, EventArgs.Empty);
 		Reload();
@@ -105,7 +105,7 @@ public unsafe class ModuleTests
 		Module1.RegisterFacet((std.locale.facet*)Module1.@new(16));
 		Assert.Equal(registered + 1, AppDomainExitCount());
 		Module1._Fac_tidy_m();
-		Assert.True(Module1.ir == null);
+		Assert.True(Module1._Fac_head == null);
 		Module1.RegisterFacet((std.locale.facet*)Module1.@new(16));
 		Assert.Equal(registered + 2, AppDomainExitCount());
 		Module1._Fac_tidy_m();
@@ -114,7 +114,7 @@ public unsafe class ModuleTests
 	[Fact]
 	public void MethodTokenResolvesToItsEntryPoint()
 	{
-		MethodInfo method = typeof(Module1).GetMethod("nj", BindingFlags.NonPublic | BindingFlags.Static);
+		MethodInfo method = typeof(Module1).GetMethod("HasPerProcessStage", BindingFlags.NonPublic | BindingFlags.Static);
 		delegate*<void*> resolved = Module1.ResolveFunctionPointer((delegate*<void*>)(void*)method.MetadataToken);
 		Assert.Equal(method.MethodHandle.GetFunctionPointer(), (IntPtr)resolved);
 	}

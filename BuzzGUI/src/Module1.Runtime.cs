@@ -15,58 +15,58 @@ internal partial class Module1
 	[FixedAddressValueType]
 	internal static __enative_startup_state __native_startup_state;
 
-	// gb: the per-process stage is done; gd: the native stage is done; gm: this module started the
-	// C runtime; gc: the module is initialized; ge: how many domains are initialized.
+	// The stages of the start that are done, whether this module started the C runtime, and how
+	// many domains are initialized.
 	[FixedAddressValueType]
-	internal static bool gb;
+	internal static bool isPerProcessInitialized;
 
 	[FixedAddressValueType]
-	internal static bool gd;
+	internal static bool isNativeInitialized;
 
 	[FixedAddressValueType]
-	internal static bool gm;
+	internal static bool startedNativeRuntime;
 
 	[FixedAddressValueType]
-	internal static bool gc;
+	internal static bool isInitialized;
 
 	[FixedAddressValueType]
-	internal static int ge;
+	internal static int initializedDomainCount;
 
 	// The module's exit list, stored encoded like the app-domain list.
 	[FixedAddressValueType]
-	internal static unsafe void** gs;
+	internal static unsafe void** __onexitbegin_m;
 
 	[FixedAddressValueType]
-	internal static unsafe void** gt;
+	internal static unsafe void** __onexitend_m;
 
 	[FixedAddressValueType]
-	internal static uint gq;
+	internal static uint __exit_list_size_m;
 
 	// The head of the list of registered facets.
 	[FixedAddressValueType]
-	internal static unsafe std._Fac_node* ir;
+	internal static unsafe std._Fac_node* _Fac_head;
 
 	// The module has a per-process stage: its exit lists and lock.
-	internal static bool nj()
+	internal static bool HasPerProcessStage()
 	{
 		return true;
 	}
 
 	// The module has native code, so the C runtime's start is a stage of its own.
-	internal static bool nk()
+	internal static bool HasNativeStage()
 	{
 		return true;
 	}
 
 	// The default domain's initialization: the per-process stage once, then the native stage. The C
 	// runtime is started here unless it already was; a start still in progress is a conflict.
-	internal static void nn()
+	internal static void InitializeDefaultDomain()
 	{
-		if (Module1.nj() && !Module1.gb)
+		if (Module1.HasPerProcessStage() && !Module1.isPerProcessInitialized)
 		{
-			Module1.gb = true;
+			Module1.isPerProcessInitialized = true;
 		}
-		if (Module1.nk() && !Module1.gd)
+		if (Module1.HasNativeStage() && !Module1.isNativeInitialized)
 		{
 			if (Module1.__native_startup_state == __enative_startup_state.__initializing)
 			{
@@ -75,25 +75,25 @@ internal partial class Module1
 			if (Module1.__native_startup_state == __enative_startup_state.__uninitialized)
 			{
 				Module1.__native_startup_state = __enative_startup_state.__initialized;
-				Module1.gm = true;
+				Module1.startedNativeRuntime = true;
 			}
-			Module1.gd = true;
+			Module1.isNativeInitialized = true;
 		}
 	}
 
 	// Initialize's body. Each stage sets the message that a failure in it reports.
-	internal unsafe static void ob(b.LanguageSupport* e)
+	internal unsafe static void InitializeCore(b.LanguageSupport* e)
 	{
 		Module1.InitializeDefaultAppDomain(e);
 		Module1._initatexit_m();
 		Module1._initatexit_app_domain();
 		Module1.InitializeUninitializer(e);
 		Module1.isUnloadHandlerActive = 1;
-		Module1.gc = true;
+		Module1.isInitialized = true;
 	}
 
 	// The final shutdown, run by the last domain to unload.
-	internal unsafe static void oe()
+	internal unsafe static void FinalShutdown()
 	{
 		Module1.UninitializeDefaultDomain(null);
 	}
@@ -105,7 +105,7 @@ internal partial class Module1
 
 	internal unsafe static void _exit_callback()
 	{
-		Module1.RunExitList(ref Module1.gs, ref Module1.gt);
+		Module1.RunExitList(ref Module1.__onexitbegin_m, ref Module1.__onexitend_m);
 	}
 
 	// Runs an exit list, last registered first, then frees it and drops the lock reference that
@@ -161,18 +161,18 @@ internal partial class Module1
 	}
 
 	// The lock object is kept through a GCHandle whose value lockHandle holds.
-	internal unsafe static void os(object value)
+	internal unsafe static void AllocLockHandle(object value)
 	{
 		Module1.lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
 	}
 
-	internal static object ot()
+	internal static object GetLockObject()
 	{
 		ValueType handle = Module1.GetLockHandle();
 		return handle == null ? null : ((GCHandle)handle).Target;
 	}
 
-	internal unsafe static void ou()
+	internal unsafe static void FreeLockHandle()
 	{
 		ValueType handle = Module1.GetLockHandle();
 		if (handle != null)
@@ -183,7 +183,7 @@ internal partial class Module1
 	}
 
 	// The facet node's destructor: it deletes the facet that the node holds.
-	internal unsafe static void py(std._Fac_node* node)
+	internal unsafe static void DestroyFacNode(std._Fac_node* node)
 	{
 		Module1.delete(*(std.locale.facet**)((byte*)node + sizeof(void*)));
 	}

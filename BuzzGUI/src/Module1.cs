@@ -549,7 +549,7 @@ internal partial class Module1
 		int num;
 		// Initialization is needed if the first stage has not run yet, or if the second stage has
 		// not run and native startup is still uninitialized.
-		if (Module1.nj() && !Module1.gb || (Module1.nk() && !Module1.gd && Module1.__native_startup_state == __enative_startup_state.__uninitialized))
+		if (Module1.HasPerProcessStage() && !Module1.isPerProcessInitialized || (Module1.HasNativeStage() && !Module1.isNativeInitialized && Module1.__native_startup_state == __enative_startup_state.__uninitialized))
 		{
 			num = 1;
 		}
@@ -563,7 +563,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInitialized()
 	{
-		return Module1.gc;
+		return Module1.isInitialized;
 	}
 
 	internal static void ResetUnloadHandlerActive()
@@ -606,7 +606,7 @@ internal partial class Module1
 		// The message is recorded before the work starts, so a failure in the work is reported
 		// with this text.
 		Module1.SetMessage((f*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		Module1.nn();
+		Module1.InitializeDefaultDomain();
 	}
 
 	[DebuggerStepThrough]
@@ -626,14 +626,14 @@ internal partial class Module1
 		// The exit callbacks run first. The C runtime exit runs only if it was started, and after
 		// it runs the startup state returns to uninitialized so a later load can start again.
 		Module1._exit_callback();
-		Module1.gb = false;
-		if (Module1.gm)
+		Module1.isPerProcessInitialized = false;
+		if (Module1.startedNativeRuntime)
 		{
 			Module1._cexit();
 			Module1.__native_startup_state = __enative_startup_state.__uninitialized;
-			Module1.gm = false;
+			Module1.startedNativeRuntime = false;
 		}
-		Module1.gd = false;
+		Module1.isNativeInitialized = false;
 		return 0;
 	}
 
@@ -647,11 +647,11 @@ internal partial class Module1
 		{
 			// The counter is decremented before the exit callbacks run. Only the caller that takes
 			// it to zero runs the final shutdown after them.
-			bool flag = Interlocked.Decrement(ref Module1.ge) == 0;
+			bool flag = Interlocked.Decrement(ref Module1.initializedDomainCount) == 0;
 			Module1._app_exit_callback();
 			if (flag)
 			{
-				Module1.oe();
+				Module1.FinalShutdown();
 			}
 		}
 	}
@@ -664,11 +664,11 @@ internal partial class Module1
 		{
 			// This undoes the increment done in Initialize. The final shutdown runs only when this
 			// was the last reference.
-			bool num = Interlocked.Decrement(ref Module1.ge) == 0;
+			bool num = Interlocked.Decrement(ref Module1.initializedDomainCount) == 0;
 			Module1.UninitializeAppDomain();
 			if (num)
 			{
-				Module1.oe();
+				Module1.FinalShutdown();
 			}
 		}
 		catch (Exception ex)
@@ -698,10 +698,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				Interlocked.Increment(ref Module1.ge);
+				Interlocked.Increment(ref Module1.initializedDomainCount);
 				flag = true;
 			}
-			Module1.ob(e);
+			Module1.InitializeCore(e);
 		}
 		catch (Exception ex)
 		{
@@ -780,14 +780,14 @@ internal partial class Module1
 	{
 		// The stored handle is cleared before the new lock object is recorded.
 		Module1.lockHandle = null;
-		Module1.os(value);
+		Module1.AllocLockHandle(value);
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLockCreated()
 	{
-		return Module1.ot() != null;
+		return Module1.GetLockObject() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -799,7 +799,7 @@ internal partial class Module1
 		{
 			object value = new object();
 			Module1.lockHandle = null;
-			Module1.os(value);
+			Module1.AllocLockHandle(value);
 			Module1.lockRefCount = 0;
 		}
 		Module1.lockRefCount++;
@@ -813,20 +813,20 @@ internal partial class Module1
 		Module1.lockRefCount--;
 		if (Module1.lockRefCount == 0)
 		{
-			Module1.ou();
+			Module1.FreeLockHandle();
 		}
 	}
 
 	[DebuggerStepThrough]
 	internal static void EnterLock()
 	{
-		Monitor.Enter(Module1.ot());
+		Monitor.Enter(Module1.GetLockObject());
 	}
 
 	[DebuggerStepThrough]
 	internal static void ExitLock()
 	{
-		Monitor.Exit(Module1.ot());
+		Monitor.Exit(Module1.GetLockObject());
 	}
 
 	[DebuggerStepThrough]
@@ -838,7 +838,7 @@ internal partial class Module1
 		// must not exit.
 		if (Module1.IsLockCreated())
 		{
-			Monitor.Enter(Module1.ot());
+			Monitor.Enter(Module1.GetLockObject());
 			result = true;
 		}
 		return result;
@@ -851,7 +851,7 @@ internal partial class Module1
 		bool result = false;
 		if (Module1.IsLockCreated())
 		{
-			Monitor.Exit(Module1.ot());
+			Monitor.Exit(Module1.GetLockObject());
 			result = true;
 		}
 		return result;
@@ -871,7 +871,7 @@ internal partial class Module1
 		Module1.lockRefCount--;
 		if (Module1.lockRefCount == 0)
 		{
-			Module1.ou();
+			Module1.FreeLockHandle();
 		}
 	}
 
@@ -885,9 +885,9 @@ internal partial class Module1
 		if (Module1.EnsureLock() == flag)
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(void*));
-			Module1.gs = (void**)Module1._encode_pointer(intPtr.ToPointer());
-			Module1.gt = Module1.gs;
-			Module1.gq = 32u;
+			Module1.__onexitbegin_m = (void**)Module1._encode_pointer(intPtr.ToPointer());
+			Module1.__onexitend_m = Module1.__onexitbegin_m;
+			Module1.__exit_list_size_m = 32u;
 			result = 1;
 		}
 		return result;
@@ -963,10 +963,10 @@ internal partial class Module1
 			}
 			// Nodes are unlinked one at a time under the lock. The list head is advanced before
 			// the current node is deleted, so the link is never read from freed memory.
-			while (Module1.ir != null)
+			while (Module1._Fac_head != null)
 			{
-				std._Fac_node* ptr = Module1.ir;
-				Module1.ir = *(std._Fac_node**)ptr;
+				std._Fac_node* ptr = Module1._Fac_head;
+				Module1._Fac_head = *(std._Fac_node**)ptr;
 				Module1.DeleteFacNode(ptr, 1u);
 			}
 		}
@@ -981,7 +981,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteFacNode(std._Fac_node* e, uint g)
 	{
-		Module1.py(e);
+		Module1.DestroyFacNode(e);
 		// Bit 1 of the flags requests freeing the memory after destruction. Without it, the node
 		// is only destroyed.
 		if ((g & 1u) != 0u)
@@ -995,7 +995,7 @@ internal partial class Module1
 	{
 		// Cleanup is registered only when the list is empty, so the tidy routine is registered
 		// once for each fill of the list.
-		if (Module1.ir == null)
+		if (Module1._Fac_head == null)
 		{
 			Module1._AtModuleExit_m(&Module1._Fac_tidy_m);
 		}
@@ -1003,19 +1003,19 @@ internal partial class Module1
 		// list head set to null.
 		std._Fac_node* ptr = (std._Fac_node*)Module1.@new((uint)(2 * sizeof(void*)));
 		bool flag = false;
-		std._Fac_node* ir;
+		std._Fac_node* head;
 		try
 		{
 			if (ptr == null)
 			{
-				ir = null;
+				head = null;
 				flag = true;
 			}
 			else
 			{
-				*(std._Fac_node**)ptr = Module1.ir;
+				*(std._Fac_node**)ptr = Module1._Fac_head;
 				*(std.locale.facet**)((byte*)ptr + sizeof(void*)) = e;
-				ir = ptr;
+				head = ptr;
 				flag = true;
 			}
 		}
@@ -1028,7 +1028,7 @@ internal partial class Module1
 				Module1.delete(ptr);
 			}
 		}
-		Module1.ir = ir;
+		Module1._Fac_head = head;
 	}
 
 	[SpecialName]
