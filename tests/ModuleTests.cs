@@ -61,14 +61,14 @@ public unsafe class ModuleTests
 	{
 		Module1.isNativeInitialized = false;
 		Module1.__native_startup_state = __enative_startup_state.__initializing;
-		b.LanguageSupport languageSupport;
+		CrtImplementationDetails.LanguageSupport languageSupport;
 		Module1.ConstructLanguageSupport(&languageSupport);
-		b.ModuleLoadException error = null;
+		CrtImplementationDetails.ModuleLoadException error = null;
 		try
 		{
 			Module1.Initialize(&languageSupport);
 		}
-		catch (b.ModuleLoadException e)
+		catch (CrtImplementationDetails.ModuleLoadException e)
 		{
 			error = e;
 		}

@@ -82,7 +82,7 @@ internal partial class Module1
 	}
 
 	// Initialize's body. Each stage sets the message that a failure in it reports.
-	internal unsafe static void InitializeCore(b.LanguageSupport* e)
+	internal unsafe static void InitializeCore(CrtImplementationDetails.LanguageSupport* e)
 	{
 		Module1.InitializeDefaultAppDomain(e);
 		Module1._initatexit_m();
@@ -193,7 +193,7 @@ internal partial class Module1
 	[ModuleInitializer]
 	internal unsafe static void ConstructModule()
 	{
-		b.LanguageSupport languageSupport;
+		CrtImplementationDetails.LanguageSupport languageSupport;
 		Module1.ConstructLanguageSupport(&languageSupport);
 		try
 		{
@@ -206,7 +206,7 @@ internal partial class Module1
 	}
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
 	// The module failed to load: the message of the stage that failed and its cause. When cleaning
 	// up failed too, that failure is the nested exception.

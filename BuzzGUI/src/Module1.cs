@@ -14,22 +14,22 @@ internal partial class Module1
 	internal static int isUnloading;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State nativeInitState;
+	internal static CrtImplementationDetails.Progress.State nativeInitState;
 
 	[FixedAddressValueType]
 	internal static bool isModuleInitialized;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State vtableInitState;
+	internal static CrtImplementationDetails.Progress.State vtableInitState;
 
 	[FixedAddressValueType]
 	internal static int isUnloadHandlerActive;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State attributeInitState;
+	internal static CrtImplementationDetails.Progress.State attributeInitState;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State appDomainInitState;
+	internal static CrtImplementationDetails.Progress.State appDomainInitState;
 
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
@@ -67,25 +67,25 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public static void ThrowModuleLoadException(string p0, Exception p1)
 	{
-		throw new b.ModuleLoadException(p0, p1);
+		throw new CrtImplementationDetails.ModuleLoadException(p0, p1);
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	public static void ThrowModuleLoadException(string p0)
 	{
-		throw new b.ModuleLoadException(p0, null);
+		throw new CrtImplementationDetails.ModuleLoadException(p0, null);
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	public static void ThrowModuleLoadFailure()
 	{
-		throw new b.ModuleLoadException("The C++ module failed to load.\n", null);
+		throw new CrtImplementationDetails.ModuleLoadException("The C++ module failed to load.\n", null);
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	public static void ThrowNestedModuleLoadException(Exception p0, Exception p1)
 	{
-		throw new b.ModuleLoadException(p0.Message, p0, p1);
+		throw new CrtImplementationDetails.ModuleLoadException(p0.Message, p0, p1);
 	}
 
 	[SuppressUnmanagedCodeSecurity]
@@ -583,25 +583,25 @@ internal partial class Module1
 
 	internal static void ResetAttributeInitState()
 	{
-		Module1.attributeInitState = default(b.Progress.State);
+		Module1.attributeInitState = default(CrtImplementationDetails.Progress.State);
 	}
 
 	internal static void ResetVtableInitState()
 	{
-		Module1.vtableInitState = default(b.Progress.State);
+		Module1.vtableInitState = default(CrtImplementationDetails.Progress.State);
 	}
 
 	internal static void ResetAppDomainInitState()
 	{
-		Module1.appDomainInitState = default(b.Progress.State);
+		Module1.appDomainInitState = default(CrtImplementationDetails.Progress.State);
 	}
 
 	internal static void ResetNativeInitState()
 	{
-		Module1.nativeInitState = default(b.Progress.State);
+		Module1.nativeInitState = default(CrtImplementationDetails.Progress.State);
 	}
 
-	internal unsafe static void InitializeDefaultAppDomain(b.LanguageSupport* e)
+	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* e)
 	{
 		// The message is recorded before the work starts, so a failure in the work is reported
 		// with this text.
@@ -610,7 +610,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void InitializeUninitializer(b.LanguageSupport* e)
+	internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* e)
 	{
 		Module1.SetMessage((f*)e, "The C++ module failed to load during registration for the unload events.\n");
 		Module1.RegisterModuleUninitializer(new EventHandler(Module1.DomainUnload));
@@ -658,7 +658,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Cleanup(b.LanguageSupport* e, Exception innerException)
+	internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* e, Exception innerException)
 	{
 		try
 		{
@@ -681,7 +681,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Initialize(b.LanguageSupport* e)
+	internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* e)
 	{
 		// This flag records whether the counter was incremented, so a failure is only cleaned up
 		// when there is something to undo.
@@ -714,13 +714,13 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* e)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
 	{
 		Module1.AllocHandle((f*)e);
 		return e;
 	}
 
-	internal unsafe static void DestroyLanguageSupport(b.LanguageSupport* e)
+	internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
 	{
 		Module1.FreeHandle((f*)e);
 	}
@@ -1040,7 +1040,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(b.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]

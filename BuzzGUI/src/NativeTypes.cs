@@ -157,7 +157,7 @@ namespace std
 	}
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
 	internal class Progress
 	{
