@@ -98,7 +98,7 @@ public unsafe class BridgeTests
 		{
 			CBuzzMacInterface host = new CBuzzMacInterface { ParameterCount = 2, ParameterValues = v };
 			BuzzGUI.CGUIMac* mac = (BuzzGUI.CGUIMac*)Module1.AddMachine(null, &host);
-			Machine machine = Module1.GetMachine((ea*)((nint)mac + 8));
+			Machine machine = Module1.GetMachine((MachineHandle*)((nint)mac + 8));
 			Assert.Equal(new[] { machine }, Global.buzz.song.machines);
 			values[1] = 30;
 			Assert.Equal(new[] { 10, 30 }, machine.ParameterGroups.SelectMany(g => g.Parameters).Select(p => p.Value));

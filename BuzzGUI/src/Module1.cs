@@ -129,17 +129,17 @@ internal partial class Module1
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe std.al* CopyConstructString(std.al* p0, std.al* p1);
+	public static extern unsafe std.basic_string* CopyConstructString(std.basic_string* p0, std.basic_string* p1);
 
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void DestroyString(std.al* p0);
+	public static extern unsafe void DestroyString(std.basic_string* p0);
 
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe sbyte* GetStringChars(std.al* p0);
+	public static extern unsafe sbyte* GetStringChars(std.basic_string* p0);
 
 	[DllImport("msvcr90", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -208,7 +208,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe sstr* ConstructSstrFromString(sstr* p0, std.al* p1);
+	public static extern unsafe sstr* ConstructSstrFromString(sstr* p0, std.basic_string* p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -237,27 +237,27 @@ internal partial class Module1
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe std.al* ConstructString(std.al* p0);
+	public static extern unsafe std.basic_string* ConstructString(std.basic_string* p0);
 
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe std.al* ConstructStringFromChars(std.al* p0, sbyte* p1);
+	public static extern unsafe std.basic_string* ConstructStringFromChars(std.basic_string* p0, sbyte* p1);
 
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe sbyte* AllocateStringBuffer(std.al* p0, std.al._Size_type_nosscl p1);
+	public static extern unsafe sbyte* AllocateStringBuffer(std.basic_string* p0, std.basic_string._Size_type_nosscl p1);
 
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe uint GetStringLength(std.al* p0);
+	public static extern unsafe uint GetStringLength(std.basic_string* p0);
 
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void SetStringSize(std.al* p0, uint p1);
+	public static extern unsafe void SetStringSize(std.basic_string* p0, uint p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -277,31 +277,31 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe std.al._Size_type_nosscl* ConstructSizeType(std.al._Size_type_nosscl* p0, uint p1);
+	public static extern unsafe std.basic_string._Size_type_nosscl* ConstructSizeType(std.basic_string._Size_type_nosscl* p0, uint p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe dy* CopyDy(dy* p0, dy* p1);
+	public static extern unsafe SstrList* CopySstrList(SstrList* p0, SstrList* p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int GetDyCount(dy* p0);
+	public static extern unsafe int GetSstrListCount(SstrList* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe sstr* GetDyItem(dy* p0, int p1);
+	public static extern unsafe sstr* GetSstrListItem(SstrList* p0, int p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe dz* CopyDz(dz* p0, dz* p1);
+	public static extern unsafe MacInterfaceList* CopyMacInterfaceList(MacInterfaceList* p0, MacInterfaceList* p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int GetDzCount(dz* p0);
+	public static extern unsafe int GetMacInterfaceListCount(MacInterfaceList* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe CBuzzMacInterface** GetDzItem(dz* p0, int p1);
+	public static extern unsafe CBuzzMacInterface** GetMacInterfaceListItem(MacInterfaceList* p0, int p1);
 
 	[DllImport("msvcp90", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -605,14 +605,14 @@ internal partial class Module1
 	{
 		// The message is recorded before the work starts, so a failure in the work is reported
 		// with this text.
-		Module1.SetMessage((f*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		Module1.SetMessage((MessageHandle*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		Module1.InitializeDefaultDomain();
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* e)
 	{
-		Module1.SetMessage((f*)e, "The C++ module failed to load during registration for the unload events.\n");
+		Module1.SetMessage((MessageHandle*)e, "The C++ module failed to load during registration for the unload events.\n");
 		Module1.RegisterModuleUninitializer(new EventHandler(Module1.DomainUnload));
 	}
 
@@ -691,7 +691,7 @@ internal partial class Module1
 		{
 			// The message is set first, so any failure after this point reports a generic load
 			// error.
-			Module1.SetMessage((f*)e, "The C++ module failed to load.\n");
+			Module1.SetMessage((MessageHandle*)e, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -710,23 +710,23 @@ internal partial class Module1
 				Module1.Cleanup(e, ex);
 			}
 			// The stored message reflects the last stage that set one before the failure.
-			Module1.ThrowModuleLoadException(Module1.GetMessage((f*)e), ex);
+			Module1.ThrowModuleLoadException(Module1.GetMessage((MessageHandle*)e), ex);
 		}
 	}
 
 	internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
 	{
-		Module1.AllocHandle((f*)e);
+		Module1.AllocHandle((MessageHandle*)e);
 		return e;
 	}
 
 	internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
 	{
-		Module1.FreeHandle((f*)e);
+		Module1.FreeHandle((MessageHandle*)e);
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static f* AllocHandle(f* e)
+	internal unsafe static MessageHandle* AllocHandle(MessageHandle* e)
 	{
 		// The handle is allocated empty and its target is set later by SetMessage. The handle
 		// value is stored as a 32-bit int in the first four bytes of the native object, so this
@@ -737,7 +737,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeHandle(f* e)
+	internal unsafe static void FreeHandle(MessageHandle* e)
 	{
 		// This frees the handle and zeroes the slot. Calling it a second time would build a
 		// GCHandle from 0 and fail.
@@ -748,7 +748,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static f* SetMessage(f* e, string t)
+	internal unsafe static MessageHandle* SetMessage(MessageHandle* e, string t)
 	{
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
@@ -756,7 +756,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static string GetMessage(f* e)
+	internal unsafe static string GetMessage(MessageHandle* e)
 	{
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
@@ -919,12 +919,12 @@ internal partial class Module1
 	{
 		// The message string sits 12 bytes into the exception object, which matches the 32-bit
 		// layout this code assumes.
-		return Module1.GetStringChars((std.al*)((byte*)e + 12));
+		return Module1.GetStringChars((std.basic_string*)((byte*)e + 12));
 	}
 
 	internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* e)
 	{
-		return Module1.GetStringChars((std.al*)((byte*)e + 12));
+		return Module1.GetStringChars((std.basic_string*)((byte*)e + 12));
 	}
 
 	internal unsafe static void _AtModuleExit_m(delegate*<void> pf)
@@ -1056,13 +1056,13 @@ internal partial class Module1
 
 	internal unsafe static BuzzGUI.GUI* ConstructGui(BuzzGUI.GUI* e)
 	{
-		Module1.AllocGuiHandle((dx*)e);
+		Module1.AllocGuiHandle((GuiHandle*)e);
 		return e;
 	}
 
 	internal unsafe static void DestroyGui(BuzzGUI.GUI* e)
 	{
-		Module1.FreeGuiHandle((dx*)e);
+		Module1.FreeGuiHandle((GuiHandle*)e);
 	}
 
 	internal unsafe static BuzzGUI.GUI* CreateManagedGui(BuzzGUI.GUI* e, HWND__* parent, float* mingain)
@@ -1084,13 +1084,13 @@ internal partial class Module1
 		managedGui.HS.RootVisual = uc;
 		managedGui.mingain = mingain;
 		managedGui.StartTimer();
-		Module1.SetManagedGui((dx*)e, managedGui);
+		Module1.SetManagedGui((GuiHandle*)e, managedGui);
 		return e;
 	}
 
 	internal unsafe static void DestroyManagedGui(BuzzGUI.GUI* e)
 	{
-		Module1.AccessManagedGui((dx*)e).StopTimer();
+		Module1.AccessManagedGui((GuiHandle*)e).StopTimer();
 		Module1.DestroyGui(e);
 	}
 
@@ -1103,13 +1103,13 @@ internal partial class Module1
 	{
 		// This goes through AccessParamWnd with no null check, so a parameter window must already
 		// have been created for this machine.
-		Module1.AccessParamWnd((eb*)((nint)e + 12)).Show(show);
+		Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).Show(show);
 	}
 
 	internal unsafe static void GetParameterWindowPlacement(BuzzGUI.CGUIMac* e, tagWINDOWPLACEMENT* wp)
 	{
 		WindowInteropHelper windowInteropHelper = null;
-		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow);
+		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow);
 		IntPtr handle = windowInteropHelper.Handle;
 		HWND__* p = (HWND__*)handle.ToPointer();
 		Module1.GetWindowPlacement(p, wp);
@@ -1120,8 +1120,8 @@ internal partial class Module1
 		WindowInteropHelper windowInteropHelper = null;
 		// The WPF window is shown before its handle is read, so the handle exists when the
 		// placement is applied.
-		Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow.Show();
-		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow);
+		Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow.Show();
+		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow);
 		IntPtr handle = windowInteropHelper.Handle;
 		HWND__* p = (HWND__*)handle.ToPointer();
 		Module1.SetWindowPlacement(p, wp);
@@ -1136,11 +1136,11 @@ internal partial class Module1
 		// Refreshing stops when there is no window or the window is hidden, so hidden windows cost
 		// nothing. The null check has to come first because the visibility test dereferences the
 		// window.
-		if (Module1.GetParamWnd((eb*)((nint)e + 12)) == null || !Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow.IsVisible)
+		if (Module1.GetParamWnd((ParamWndHandle*)((nint)e + 12)) == null || !Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow.IsVisible)
 		{
 			return;
 		}
-		using (System.Collections.Generic.IEnumerator<BuzzGUI.Interfaces.IParameterGroup> enumerator = Module1.AccessMachine((ea*)((nint)e + 8)).ParameterGroups.GetEnumerator())
+		using (System.Collections.Generic.IEnumerator<BuzzGUI.Interfaces.IParameterGroup> enumerator = Module1.AccessMachine((MachineHandle*)((nint)e + 8)).ParameterGroups.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -1172,17 +1172,17 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void NotifyTracksAdded(BuzzGUI.CGUIMac* e)
 	{
-		if (Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged != null)
+		if (Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged != null)
 		{
-			Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged(Module1.GetMachine((ea*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
+			Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
 		}
 	}
 
 	internal unsafe static void NotifyTracksRemoved(BuzzGUI.CGUIMac* e)
 	{
-		if (Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged != null)
+		if (Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged != null)
 		{
-			Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged(Module1.GetMachine((ea*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
+			Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
 		}
 	}
 
@@ -1192,9 +1192,9 @@ internal partial class Module1
 
 	internal unsafe static void NotifyPresetsChanged(BuzzGUI.CGUIMac* e)
 	{
-		if (Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged != null)
+		if (Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged != null)
 		{
-			Module1.AccessMachine((ea*)((nint)e + 8)).propertyChanged(Module1.GetMachine((ea*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("Presets"));
+			Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("Presets"));
 		}
 	}
 
@@ -1202,14 +1202,14 @@ internal partial class Module1
 	{
 		// This replaces the target of the existing handle at offset 12 and does not free it. That
 		// handle must have been allocated beforehand.
-		Module1.SetParamWnd((eb*)((nint)e + 12), new BuzzGUI.ManagedParamWnd(Module1.GetMachine((ea*)((nint)e + 8)), parent, x, y));
+		Module1.SetParamWnd((ParamWndHandle*)((nint)e + 12), new BuzzGUI.ManagedParamWnd(Module1.GetMachine((MachineHandle*)((nint)e + 8)), parent, x, y));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasParameterWindow(BuzzGUI.CGUIMac* e)
 	{
 		bool result;
-		if (Module1.GetParamWnd((eb*)((nint)e + 12)) != null)
+		if (Module1.GetParamWnd((ParamWndHandle*)((nint)e + 12)) != null)
 		{
 			result = true;
 		}
@@ -1222,13 +1222,13 @@ internal partial class Module1
 
 	internal unsafe static void UpdateParameterWindowMachine(BuzzGUI.CGUIMac* e)
 	{
-		if (Module1.GetParamWnd((eb*)((nint)e + 12)) != null)
+		if (Module1.GetParamWnd((ParamWndHandle*)((nint)e + 12)) != null)
 		{
 			// A new view model is built each time and assigned as DataContext, so bindings are
 			// reset against the current machine.
 			BuzzGUI.ParameterWindow.ParameterWindowVM parameterWindowVM = new BuzzGUI.ParameterWindow.ParameterWindowVM();
-			parameterWindowVM.Machine = Module1.GetMachine((ea*)((nint)e + 8));
-			Module1.AccessParamWnd((eb*)((nint)e + 12)).WPFWindow.DataContext = parameterWindowVM;
+			parameterWindowVM.Machine = Module1.GetMachine((MachineHandle*)((nint)e + 8));
+			Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow.DataContext = parameterWindowVM;
 		}
 	}
 
@@ -1342,7 +1342,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static dx* AllocGuiHandle(dx* e)
+	internal unsafe static GuiHandle* AllocGuiHandle(GuiHandle* e)
 	{
 		// This is the same 32-bit handle-in-slot scheme as AllocHandle, applied to the GUI object.
 		IntPtr value = (IntPtr)GCHandle.Alloc(null);
@@ -1351,7 +1351,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeGuiHandle(dx* e)
+	internal unsafe static void FreeGuiHandle(GuiHandle* e)
 	{
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
@@ -1360,9 +1360,9 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static dx* SetManagedGui(dx* e, BuzzGUI.ManagedGUI t)
+	internal unsafe static GuiHandle* SetManagedGui(GuiHandle* e, BuzzGUI.ManagedGUI t)
 	{
-		dx* result;
+		GuiHandle* result;
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
 		gchandle.Target = t;
@@ -1370,7 +1370,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedGUI GetManagedGui(dx* e)
+	internal unsafe static BuzzGUI.ManagedGUI GetManagedGui(GuiHandle* e)
 	{
 		BuzzGUI.ManagedGUI result;
 		IntPtr value = new IntPtr(*(int*)e);
@@ -1379,7 +1379,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedGUI AccessManagedGui(dx* e)
+	internal unsafe static BuzzGUI.ManagedGUI AccessManagedGui(GuiHandle* e)
 	{
 		BuzzGUI.ManagedGUI result;
 		IntPtr value = new IntPtr(*(int*)e);
@@ -1389,7 +1389,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static ea* AllocMachineHandle(ea* e)
+	internal unsafe static MachineHandle* AllocMachineHandle(MachineHandle* e)
 	{
 		IntPtr value = (IntPtr)GCHandle.Alloc(null);
 		*(int*)e = value.ToInt32();
@@ -1397,7 +1397,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeMachineHandle(ea* e)
+	internal unsafe static void FreeMachineHandle(MachineHandle* e)
 	{
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
@@ -1406,9 +1406,9 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static ea* SetMachine(ea* e, BuzzGUI.Machine t)
+	internal unsafe static MachineHandle* SetMachine(MachineHandle* e, BuzzGUI.Machine t)
 	{
-		ea* result;
+		MachineHandle* result;
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
 		gchandle.Target = t;
@@ -1416,7 +1416,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.Machine GetMachine(ea* e)
+	internal unsafe static BuzzGUI.Machine GetMachine(MachineHandle* e)
 	{
 		BuzzGUI.Machine result;
 		IntPtr value = new IntPtr(*(int*)e);
@@ -1425,7 +1425,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.Machine AccessMachine(ea* e)
+	internal unsafe static BuzzGUI.Machine AccessMachine(MachineHandle* e)
 	{
 		BuzzGUI.Machine result;
 		IntPtr value = new IntPtr(*(int*)e);
@@ -1435,7 +1435,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static eb* AllocParamWndHandle(eb* e)
+	internal unsafe static ParamWndHandle* AllocParamWndHandle(ParamWndHandle* e)
 	{
 		IntPtr value = (IntPtr)GCHandle.Alloc(null);
 		*(int*)e = value.ToInt32();
@@ -1443,7 +1443,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeParamWndHandle(eb* e)
+	internal unsafe static void FreeParamWndHandle(ParamWndHandle* e)
 	{
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
@@ -1452,9 +1452,9 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static eb* SetParamWnd(eb* e, BuzzGUI.ManagedParamWnd t)
+	internal unsafe static ParamWndHandle* SetParamWnd(ParamWndHandle* e, BuzzGUI.ManagedParamWnd t)
 	{
-		eb* result;
+		ParamWndHandle* result;
 		IntPtr value = new IntPtr(*(int*)e);
 		GCHandle gchandle = (GCHandle)value;
 		gchandle.Target = t;
@@ -1462,7 +1462,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedParamWnd GetParamWnd(eb* e)
+	internal unsafe static BuzzGUI.ManagedParamWnd GetParamWnd(ParamWndHandle* e)
 	{
 		BuzzGUI.ManagedParamWnd result;
 		IntPtr value = new IntPtr(*(int*)e);
@@ -1471,7 +1471,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedParamWnd AccessParamWnd(eb* e)
+	internal unsafe static BuzzGUI.ManagedParamWnd AccessParamWnd(ParamWndHandle* e)
 	{
 		BuzzGUI.ManagedParamWnd result;
 		IntPtr value = new IntPtr(*(int*)e);

@@ -11,22 +11,22 @@ internal enum __enative_startup_state
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct f
+internal struct MessageHandle
 {
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct dx
+internal struct GuiHandle
 {
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct ea
+internal struct MachineHandle
 {
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct eb
+internal struct ParamWndHandle
 {
 }
 
@@ -34,11 +34,11 @@ internal struct sstr
 {
 }
 
-internal struct dy
+internal struct SstrList
 {
 }
 
-internal struct dz
+internal struct MacInterfaceList
 {
 }
 
@@ -103,8 +103,9 @@ internal struct tagWINDOWPLACEMENT
 
 namespace std
 {
+	// The C++ library's string (std::string).
 	[StructLayout(LayoutKind.Sequential, Size = 28)]
-	internal struct al
+	internal struct basic_string
 	{
 		[StructLayout(LayoutKind.Sequential, Size = 4)]
 		internal struct _Size_type_nosscl

@@ -11,19 +11,19 @@ namespace BuzzGUI
 		internal unsafe CGUIMacInterface* AddMachine(CBuzzMacInterface* pbmi)
 		{
 			CGUIMac* mac = (CGUIMac*)Module1.@new((uint)sizeof(CGUIMac));
-			Module1.AllocMachineHandle((ea*)((nint)mac + 8));
-			Module1.AllocParamWndHandle((eb*)((nint)mac + 12));
+			Module1.AllocMachineHandle((MachineHandle*)((nint)mac + 8));
+			Module1.AllocParamWndHandle((ParamWndHandle*)((nint)mac + 12));
 			Machine machine = new Machine(pbmi);
-			Module1.SetMachine((ea*)((nint)mac + 8), machine);
+			Module1.SetMachine((MachineHandle*)((nint)mac + 8), machine);
 			machines.Add(machine);
 			return (CGUIMacInterface*)mac;
 		}
 
 		internal unsafe void Remove(CGUIMac* pmac)
 		{
-			machines.Remove(Module1.GetMachine((ea*)((nint)pmac + 8)));
-			Module1.FreeMachineHandle((ea*)((nint)pmac + 8));
-			Module1.FreeParamWndHandle((eb*)((nint)pmac + 12));
+			machines.Remove(Module1.GetMachine((MachineHandle*)((nint)pmac + 8)));
+			Module1.FreeMachineHandle((MachineHandle*)((nint)pmac + 8));
+			Module1.FreeParamWndHandle((ParamWndHandle*)((nint)pmac + 12));
 			Module1.delete(pmac);
 		}
 
