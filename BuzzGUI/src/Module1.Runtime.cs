@@ -82,12 +82,12 @@ internal partial class Module1
 	}
 
 	// Initialize's body. Each stage sets the message that a failure in it reports.
-	internal unsafe static void InitializeCore(CrtImplementationDetails.LanguageSupport* e)
+	internal unsafe static void InitializeCore(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		Module1.InitializeDefaultAppDomain(e);
+		Module1.InitializeDefaultAppDomain(languageSupport);
 		Module1._initatexit_m();
 		Module1._initatexit_app_domain();
-		Module1.InitializeUninitializer(e);
+		Module1.InitializeUninitializer(languageSupport);
 		Module1.isUnloadHandlerActive = 1;
 		Module1.isInitialized = true;
 	}

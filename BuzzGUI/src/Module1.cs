@@ -65,15 +65,15 @@ internal partial class Module1
 	public static extern void Sleep(uint p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	public static void ThrowModuleLoadException(string p0, Exception p1)
+	public static void ThrowModuleLoadException(string message, Exception innerException)
 	{
-		throw new CrtImplementationDetails.ModuleLoadException(p0, p1);
+		throw new CrtImplementationDetails.ModuleLoadException(message, innerException);
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	public static void ThrowModuleLoadException(string p0)
+	public static void ThrowModuleLoadException(string message)
 	{
-		throw new CrtImplementationDetails.ModuleLoadException(p0, null);
+		throw new CrtImplementationDetails.ModuleLoadException(message, null);
 	}
 
 	[SuppressUnmanagedCodeSecurity]
@@ -83,17 +83,17 @@ internal partial class Module1
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	public static void ThrowNestedModuleLoadException(Exception p0, Exception p1)
+	public static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
 	{
-		throw new CrtImplementationDetails.ModuleLoadException(p0.Message, p0, p1);
+		throw new CrtImplementationDetails.ModuleLoadException(innerException.Message, innerException, nestedException);
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	public static void RegisterModuleUninitializer(EventHandler p0)
+	public static void RegisterModuleUninitializer(EventHandler handler)
 	{
 		// The handler runs when this domain unloads or the process exits, whichever comes first.
-		AppDomain.CurrentDomain.DomainUnload += p0;
-		AppDomain.CurrentDomain.ProcessExit += p0;
+		AppDomain.CurrentDomain.DomainUnload += handler;
+		AppDomain.CurrentDomain.ProcessExit += handler;
 	}
 
 	[DllImport("msvcr90", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
@@ -601,18 +601,18 @@ internal partial class Module1
 		Module1.nativeInitState = default(CrtImplementationDetails.Progress.State);
 	}
 
-	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* e)
+	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
 		// The message is recorded before the work starts, so a failure in the work is reported
 		// with this text.
-		Module1.SetMessage((MessageHandle*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		Module1.SetMessage((MessageHandle*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		Module1.InitializeDefaultDomain();
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* e)
+	internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		Module1.SetMessage((MessageHandle*)e, "The C++ module failed to load during registration for the unload events.\n");
+		Module1.SetMessage((MessageHandle*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
 		Module1.RegisterModuleUninitializer(new EventHandler(Module1.DomainUnload));
 	}
 
@@ -658,7 +658,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* e, Exception innerException)
+	internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* languageSupport, Exception innerException)
 	{
 		try
 		{
@@ -681,7 +681,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* e)
+	internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
 		// This flag records whether the counter was incremented, so a failure is only cleaned up
 		// when there is something to undo.
@@ -691,7 +691,7 @@ internal partial class Module1
 		{
 			// The message is set first, so any failure after this point reports a generic load
 			// error.
-			Module1.SetMessage((MessageHandle*)e, "The C++ module failed to load.\n");
+			Module1.SetMessage((MessageHandle*)languageSupport, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -701,64 +701,64 @@ internal partial class Module1
 				Interlocked.Increment(ref Module1.initializedDomainCount);
 				flag = true;
 			}
-			Module1.InitializeCore(e);
+			Module1.InitializeCore(languageSupport);
 		}
 		catch (Exception ex)
 		{
 			if (flag)
 			{
-				Module1.Cleanup(e, ex);
+				Module1.Cleanup(languageSupport, ex);
 			}
 			// The stored message reflects the last stage that set one before the failure.
-			Module1.ThrowModuleLoadException(Module1.GetMessage((MessageHandle*)e), ex);
+			Module1.ThrowModuleLoadException(Module1.GetMessage((MessageHandle*)languageSupport), ex);
 		}
 	}
 
-	internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		Module1.AllocHandle((MessageHandle*)e);
-		return e;
+		Module1.AllocHandle((MessageHandle*)languageSupport);
+		return languageSupport;
 	}
 
-	internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
+	internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		Module1.FreeHandle((MessageHandle*)e);
+		Module1.FreeHandle((MessageHandle*)languageSupport);
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static MessageHandle* AllocHandle(MessageHandle* e)
+	internal unsafe static MessageHandle* AllocHandle(MessageHandle* handle)
 	{
 		// The handle is allocated empty and its target is set later by SetMessage. The handle
 		// value is stored as a 32-bit int in the first four bytes of the native object, so this
 		// layout assumes a 32-bit process.
 		IntPtr value = (IntPtr)GCHandle.Alloc(null);
-		*(int*)e = value.ToInt32();
-		return e;
+		*(int*)handle = value.ToInt32();
+		return handle;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeHandle(MessageHandle* e)
+	internal unsafe static void FreeHandle(MessageHandle* handle)
 	{
 		// This frees the handle and zeroes the slot. Calling it a second time would build a
 		// GCHandle from 0 and fail.
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		gchandle.Free();
-		*(int*)e = 0;
+		*(int*)handle = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static MessageHandle* SetMessage(MessageHandle* e, string t)
+	internal unsafe static MessageHandle* SetMessage(MessageHandle* handle, string message)
 	{
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
-		gchandle.Target = t;
-		return e;
+		gchandle.Target = message;
+		return handle;
 	}
 
-	internal unsafe static string GetMessage(MessageHandle* e)
+	internal unsafe static string GetMessage(MessageHandle* handle)
 	{
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		return (string)gchandle.Target;
 	}
@@ -910,21 +910,21 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	internal unsafe static std._Container_base_aux* AssignContainerBaseAux(std._Container_base_aux* e, std._Container_base_aux* g)
+	internal unsafe static std._Container_base_aux* AssignContainerBaseAux(std._Container_base_aux* target, std._Container_base_aux* source)
 	{
-		return e;
+		return target;
 	}
 
-	internal unsafe static sbyte* LogicErrorWhat(std.logic_error* e)
+	internal unsafe static sbyte* LogicErrorWhat(std.logic_error* error)
 	{
 		// The message string sits 12 bytes into the exception object, which matches the 32-bit
 		// layout this code assumes.
-		return Module1.GetStringChars((std.basic_string*)((byte*)e + 12));
+		return Module1.GetStringChars((std.basic_string*)((byte*)error + 12));
 	}
 
-	internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* e)
+	internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* error)
 	{
-		return Module1.GetStringChars((std.basic_string*)((byte*)e + 12));
+		return Module1.GetStringChars((std.basic_string*)((byte*)error + 12));
 	}
 
 	internal unsafe static void _AtModuleExit_m(delegate*<void> pf)
@@ -936,11 +936,11 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static std._Fac_node* ConstructFacNode(std._Fac_node* e, std._Fac_node* _Nextarg, std.locale.facet* _Facptrarg)
+	internal unsafe static std._Fac_node* ConstructFacNode(std._Fac_node* node, std._Fac_node* _Nextarg, std.locale.facet* _Facptrarg)
 	{
-		*(std._Fac_node**)e = _Nextarg;
-		*(std.locale.facet**)((byte*)e + sizeof(void*)) = _Facptrarg;
-		return e;
+		*(std._Fac_node**)node = _Nextarg;
+		*(std.locale.facet**)((byte*)node + sizeof(void*)) = _Facptrarg;
+		return node;
 	}
 
 	internal unsafe static void _Fac_tidy_m()
@@ -979,19 +979,19 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void* DeleteFacNode(std._Fac_node* e, uint g)
+	internal unsafe static void* DeleteFacNode(std._Fac_node* node, uint flags)
 	{
-		Module1.DestroyFacNode(e);
+		Module1.DestroyFacNode(node);
 		// Bit 1 of the flags requests freeing the memory after destruction. Without it, the node
 		// is only destroyed.
-		if ((g & 1u) != 0u)
+		if ((flags & 1u) != 0u)
 		{
-			Module1.delete(e);
+			Module1.delete(node);
 		}
-		return e;
+		return node;
 	}
 
-	internal unsafe static void RegisterFacet(std.locale.facet* e)
+	internal unsafe static void RegisterFacet(std.locale.facet* facet)
 	{
 		// Cleanup is registered only when the list is empty, so the tidy routine is registered
 		// once for each fill of the list.
@@ -1014,7 +1014,7 @@ internal partial class Module1
 			else
 			{
 				*(std._Fac_node**)ptr = Module1._Fac_head;
-				*(std.locale.facet**)((byte*)ptr + sizeof(void*)) = e;
+				*(std.locale.facet**)((byte*)ptr + sizeof(void*)) = facet;
 				head = ptr;
 				flag = true;
 			}
@@ -1032,9 +1032,9 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	internal unsafe static std.bg* AssignBg(std.bg* e, std.bg* g)
+	internal unsafe static std.bg* AssignBg(std.bg* target, std.bg* source)
 	{
-		return e;
+		return target;
 	}
 
 	[DebuggerStepThrough]
@@ -1054,22 +1054,22 @@ internal partial class Module1
 		return (delegate*<void*>)functionPointer.ToPointer();
 	}
 
-	internal unsafe static BuzzGUI.GUI* ConstructGui(BuzzGUI.GUI* e)
+	internal unsafe static BuzzGUI.GUI* ConstructGui(BuzzGUI.GUI* gui)
 	{
-		Module1.AllocGuiHandle((GuiHandle*)e);
-		return e;
+		Module1.AllocGuiHandle((GuiHandle*)gui);
+		return gui;
 	}
 
-	internal unsafe static void DestroyGui(BuzzGUI.GUI* e)
+	internal unsafe static void DestroyGui(BuzzGUI.GUI* gui)
 	{
-		Module1.FreeGuiHandle((GuiHandle*)e);
+		Module1.FreeGuiHandle((GuiHandle*)gui);
 	}
 
-	internal unsafe static BuzzGUI.GUI* CreateManagedGui(BuzzGUI.GUI* e, HWND__* parent, float* mingain)
+	internal unsafe static BuzzGUI.GUI* CreateManagedGui(BuzzGUI.GUI* gui, HWND__* parent, float* mingain)
 	{
 		// The meter view ships inside the module. It is hosted as a child of the host's window and
 		// sized by its content; the timer reads the gain that the host shares through mingain.
-		Module1.ConstructGui(e);
+		Module1.ConstructGui(gui);
 		System.Windows.Controls.UserControl uc;
 		using (System.IO.Stream stream = typeof(BuzzGUI.ManagedGUI).Assembly.GetManifestResourceStream("MeterView.xaml"))
 		{
@@ -1084,14 +1084,14 @@ internal partial class Module1
 		managedGui.HS.RootVisual = uc;
 		managedGui.mingain = mingain;
 		managedGui.StartTimer();
-		Module1.SetManagedGui((GuiHandle*)e, managedGui);
-		return e;
+		Module1.SetManagedGui((GuiHandle*)gui, managedGui);
+		return gui;
 	}
 
-	internal unsafe static void DestroyManagedGui(BuzzGUI.GUI* e)
+	internal unsafe static void DestroyManagedGui(BuzzGUI.GUI* gui)
 	{
-		Module1.AccessManagedGui((GuiHandle*)e).StopTimer();
-		Module1.DestroyGui(e);
+		Module1.AccessManagedGui((GuiHandle*)gui).StopTimer();
+		Module1.DestroyGui(gui);
 	}
 
 	/// <summary>
@@ -1099,48 +1099,48 @@ internal partial class Module1
 	/// a parameter-window GCHandle at byte offset 12. Both offsets must match the native object
 	/// layout, or the handle read will be garbage.
 	/// </summary>
-	internal unsafe static void ShowParameterWindow(BuzzGUI.CGUIMac* e, [MarshalAs(UnmanagedType.U1)] bool show)
+	internal unsafe static void ShowParameterWindow(BuzzGUI.CGUIMac* mac, [MarshalAs(UnmanagedType.U1)] bool show)
 	{
 		// This goes through AccessParamWnd with no null check, so a parameter window must already
 		// have been created for this machine.
-		Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).Show(show);
+		Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).Show(show);
 	}
 
-	internal unsafe static void GetParameterWindowPlacement(BuzzGUI.CGUIMac* e, tagWINDOWPLACEMENT* wp)
+	internal unsafe static void GetParameterWindowPlacement(BuzzGUI.CGUIMac* mac, tagWINDOWPLACEMENT* wp)
 	{
 		WindowInteropHelper windowInteropHelper = null;
-		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow);
+		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow);
 		IntPtr handle = windowInteropHelper.Handle;
 		HWND__* p = (HWND__*)handle.ToPointer();
 		Module1.GetWindowPlacement(p, wp);
 	}
 
-	internal unsafe static void SetParameterWindowPlacement(BuzzGUI.CGUIMac* e, tagWINDOWPLACEMENT* wp)
+	internal unsafe static void SetParameterWindowPlacement(BuzzGUI.CGUIMac* mac, tagWINDOWPLACEMENT* wp)
 	{
 		WindowInteropHelper windowInteropHelper = null;
 		// The WPF window is shown before its handle is read, so the handle exists when the
 		// placement is applied.
-		Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow.Show();
-		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow);
+		Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow.Show();
+		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow);
 		IntPtr handle = windowInteropHelper.Handle;
 		HWND__* p = (HWND__*)handle.ToPointer();
 		Module1.SetWindowPlacement(p, wp);
 	}
 
-	internal unsafe static void IgnoreNotification(BuzzGUI.CGUIMac* e)
+	internal unsafe static void IgnoreNotification(BuzzGUI.CGUIMac* mac)
 	{
 	}
 
-	internal unsafe static void UpdateParameterValues(BuzzGUI.CGUIMac* e)
+	internal unsafe static void UpdateParameterValues(BuzzGUI.CGUIMac* mac)
 	{
 		// Refreshing stops when there is no window or the window is hidden, so hidden windows cost
 		// nothing. The null check has to come first because the visibility test dereferences the
 		// window.
-		if (Module1.GetParamWnd((ParamWndHandle*)((nint)e + 12)) == null || !Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow.IsVisible)
+		if (Module1.GetParamWnd((ParamWndHandle*)((nint)mac + 12)) == null || !Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow.IsVisible)
 		{
 			return;
 		}
-		using (System.Collections.Generic.IEnumerator<BuzzGUI.Interfaces.IParameterGroup> enumerator = Module1.AccessMachine((MachineHandle*)((nint)e + 8)).ParameterGroups.GetEnumerator())
+		using (System.Collections.Generic.IEnumerator<BuzzGUI.Interfaces.IParameterGroup> enumerator = Module1.AccessMachine((MachineHandle*)((nint)mac + 8)).ParameterGroups.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -1170,46 +1170,46 @@ internal partial class Module1
 	/// Adding and removing tracks both raise the same "TrackCount" notification, because listeners
 	/// only need the new count.
 	/// </summary>
-	internal unsafe static void NotifyTracksAdded(BuzzGUI.CGUIMac* e)
+	internal unsafe static void NotifyTracksAdded(BuzzGUI.CGUIMac* mac)
 	{
-		if (Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged != null)
+		if (Module1.AccessMachine((MachineHandle*)((nint)mac + 8)).propertyChanged != null)
 		{
-			Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
+			Module1.AccessMachine((MachineHandle*)((nint)mac + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)mac + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
 		}
 	}
 
-	internal unsafe static void NotifyTracksRemoved(BuzzGUI.CGUIMac* e)
+	internal unsafe static void NotifyTracksRemoved(BuzzGUI.CGUIMac* mac)
 	{
-		if (Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged != null)
+		if (Module1.AccessMachine((MachineHandle*)((nint)mac + 8)).propertyChanged != null)
 		{
-			Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
+			Module1.AccessMachine((MachineHandle*)((nint)mac + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)mac + 8)), new System.ComponentModel.PropertyChangedEventArgs("TrackCount"));
 		}
 	}
 
-	internal unsafe static void IgnoreOtherNotification(BuzzGUI.CGUIMac* e)
+	internal unsafe static void IgnoreOtherNotification(BuzzGUI.CGUIMac* mac)
 	{
 	}
 
-	internal unsafe static void NotifyPresetsChanged(BuzzGUI.CGUIMac* e)
+	internal unsafe static void NotifyPresetsChanged(BuzzGUI.CGUIMac* mac)
 	{
-		if (Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged != null)
+		if (Module1.AccessMachine((MachineHandle*)((nint)mac + 8)).propertyChanged != null)
 		{
-			Module1.AccessMachine((MachineHandle*)((nint)e + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)e + 8)), new System.ComponentModel.PropertyChangedEventArgs("Presets"));
+			Module1.AccessMachine((MachineHandle*)((nint)mac + 8)).propertyChanged(Module1.GetMachine((MachineHandle*)((nint)mac + 8)), new System.ComponentModel.PropertyChangedEventArgs("Presets"));
 		}
 	}
 
-	internal unsafe static void CreateParameterWindow(BuzzGUI.CGUIMac* e, HWND__* parent, int x, int y)
+	internal unsafe static void CreateParameterWindow(BuzzGUI.CGUIMac* mac, HWND__* parent, int x, int y)
 	{
 		// This replaces the target of the existing handle at offset 12 and does not free it. That
 		// handle must have been allocated beforehand.
-		Module1.SetParamWnd((ParamWndHandle*)((nint)e + 12), new BuzzGUI.ManagedParamWnd(Module1.GetMachine((MachineHandle*)((nint)e + 8)), parent, x, y));
+		Module1.SetParamWnd((ParamWndHandle*)((nint)mac + 12), new BuzzGUI.ManagedParamWnd(Module1.GetMachine((MachineHandle*)((nint)mac + 8)), parent, x, y));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool HasParameterWindow(BuzzGUI.CGUIMac* e)
+	internal unsafe static bool HasParameterWindow(BuzzGUI.CGUIMac* mac)
 	{
 		bool result;
-		if (Module1.GetParamWnd((ParamWndHandle*)((nint)e + 12)) != null)
+		if (Module1.GetParamWnd((ParamWndHandle*)((nint)mac + 12)) != null)
 		{
 			result = true;
 		}
@@ -1220,15 +1220,15 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void UpdateParameterWindowMachine(BuzzGUI.CGUIMac* e)
+	internal unsafe static void UpdateParameterWindowMachine(BuzzGUI.CGUIMac* mac)
 	{
-		if (Module1.GetParamWnd((ParamWndHandle*)((nint)e + 12)) != null)
+		if (Module1.GetParamWnd((ParamWndHandle*)((nint)mac + 12)) != null)
 		{
 			// A new view model is built each time and assigned as DataContext, so bindings are
 			// reset against the current machine.
 			BuzzGUI.ParameterWindow.ParameterWindowVM parameterWindowVM = new BuzzGUI.ParameterWindow.ParameterWindowVM();
-			parameterWindowVM.Machine = Module1.GetMachine((MachineHandle*)((nint)e + 8));
-			Module1.AccessParamWnd((ParamWndHandle*)((nint)e + 12)).WPFWindow.DataContext = parameterWindowVM;
+			parameterWindowVM.Machine = Module1.GetMachine((MachineHandle*)((nint)mac + 8));
+			Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow.DataContext = parameterWindowVM;
 		}
 	}
 
@@ -1237,20 +1237,20 @@ internal partial class Module1
 		BuzzGUI.Global.buzz.song.Remove(pmac);
 	}
 
-	internal unsafe static CGUIMacInterface* AddMachine(BuzzGUI.CGUISong* e, CBuzzMacInterface* pbmi)
+	internal unsafe static CGUIMacInterface* AddMachine(BuzzGUI.CGUISong* song, CBuzzMacInterface* pbmi)
 	{
 		CGUIMacInterface* result = BuzzGUI.Global.buzz.song.AddMachine(pbmi);
 		return result;
 	}
 
-	internal unsafe static void NotifyLoopChanged(BuzzGUI.CGUISong* e)
+	internal unsafe static void NotifyLoopChanged(BuzzGUI.CGUISong* song)
 	{
 		// The host reports one loop change, so both loop-boundary properties are raised.
 		BuzzGUI.Global.buzz.song.OnPropertyChanged("LoopStart");
 		BuzzGUI.Global.buzz.song.OnPropertyChanged("LoopEnd");
 	}
 
-	internal unsafe static BuzzGUI.CBuzzGUI* ConstructBuzzGUI(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static BuzzGUI.CBuzzGUI* ConstructBuzzGUI(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		// The host calls this once, before any other CBuzzGUI function. UI-thread exceptions go to
 		// the error window from here on.
@@ -1258,55 +1258,55 @@ internal partial class Module1
 		BuzzGUI.Global.buzz = new BuzzGUI.Buzz();
 		BuzzGUI.Global.buzz.song = new BuzzGUI.Song();
 		System.Windows.Threading.Dispatcher.CurrentDispatcher.UnhandledException += new System.Windows.Threading.DispatcherUnhandledExceptionEventHandler(BuzzGUI.ExceptionHandler.Handler);
-		return e;
+		return buzzGui;
 	}
 
-	internal unsafe static void SetParameterWindowPath(BuzzGUI.CBuzzGUI* e, sbyte* path)
+	internal unsafe static void SetParameterWindowPath(BuzzGUI.CBuzzGUI* buzzGui, sbyte* path)
 	{
 		BuzzGUI.Global.ParameterWindowPath = new string(path);
 	}
 
-	internal unsafe static void NotifyActiveViewChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyActiveViewChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("ActiveView");
 	}
 
-	internal unsafe static void NotifyBpmChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyBpmChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("BPM");
 	}
 
-	internal unsafe static void NotifyTpbChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyTpbChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("TPB");
 	}
 
-	internal unsafe static void NotifyMasterVolumeChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyMasterVolumeChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("MasterVolume");
 	}
 
-	internal unsafe static void NotifyPlayingChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyPlayingChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("Playing");
 	}
 
-	internal unsafe static void NotifyRecordingChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyRecordingChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("Recording");
 	}
 
-	internal unsafe static void NotifyLoopingChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyLoopingChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("Looping");
 	}
 
-	internal unsafe static void NotifyAudioDeviceDisabledChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyAudioDeviceDisabledChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.buzz.OnPropertyChanged("AudioDeviceDisabled");
 	}
 
-	internal unsafe static void SetVUMeterLevel(BuzzGUI.CBuzzGUI* e, double l, double r)
+	internal unsafe static void SetVUMeterLevel(BuzzGUI.CBuzzGUI* buzzGui, double l, double r)
 	{
 		// The pair is stored before the notification is raised, so listeners read the new left and
 		// right levels.
@@ -1314,12 +1314,12 @@ internal partial class Module1
 		BuzzGUI.Global.buzz.OnPropertyChanged("VUMeterLevel");
 	}
 
-	internal unsafe static void InvalidateCommands(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void InvalidateCommands(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		CommandManager.InvalidateRequerySuggested();
 	}
 
-	internal unsafe static void NotifyThemeChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyThemeChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		BuzzGUI.Global.app.ThemeChanged();
 		// The song can be null when no song is loaded. The application theme is still updated in
@@ -1330,7 +1330,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void NotifyPlayPositionChanged(BuzzGUI.CBuzzGUI* e)
+	internal unsafe static void NotifyPlayPositionChanged(BuzzGUI.CBuzzGUI* buzzGui)
 	{
 		// Position updates can arrive before the host object or song exists, so they are dropped
 		// until both are set.
@@ -1342,139 +1342,139 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static GuiHandle* AllocGuiHandle(GuiHandle* e)
+	internal unsafe static GuiHandle* AllocGuiHandle(GuiHandle* handle)
 	{
 		// This is the same 32-bit handle-in-slot scheme as AllocHandle, applied to the GUI object.
 		IntPtr value = (IntPtr)GCHandle.Alloc(null);
-		*(int*)e = value.ToInt32();
-		return e;
+		*(int*)handle = value.ToInt32();
+		return handle;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeGuiHandle(GuiHandle* e)
+	internal unsafe static void FreeGuiHandle(GuiHandle* handle)
 	{
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		gchandle.Free();
-		*(int*)e = 0;
+		*(int*)handle = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static GuiHandle* SetManagedGui(GuiHandle* e, BuzzGUI.ManagedGUI t)
+	internal unsafe static GuiHandle* SetManagedGui(GuiHandle* handle, BuzzGUI.ManagedGUI gui)
 	{
 		GuiHandle* result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
-		gchandle.Target = t;
-		result = e;
+		gchandle.Target = gui;
+		result = handle;
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedGUI GetManagedGui(GuiHandle* e)
+	internal unsafe static BuzzGUI.ManagedGUI GetManagedGui(GuiHandle* handle)
 	{
 		BuzzGUI.ManagedGUI result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		result = (BuzzGUI.ManagedGUI)gchandle.Target;
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedGUI AccessManagedGui(GuiHandle* e)
+	internal unsafe static BuzzGUI.ManagedGUI AccessManagedGui(GuiHandle* handle)
 	{
 		BuzzGUI.ManagedGUI result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		result = (BuzzGUI.ManagedGUI)gchandle.Target;
 		return result;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static MachineHandle* AllocMachineHandle(MachineHandle* e)
+	internal unsafe static MachineHandle* AllocMachineHandle(MachineHandle* handle)
 	{
 		IntPtr value = (IntPtr)GCHandle.Alloc(null);
-		*(int*)e = value.ToInt32();
-		return e;
+		*(int*)handle = value.ToInt32();
+		return handle;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeMachineHandle(MachineHandle* e)
+	internal unsafe static void FreeMachineHandle(MachineHandle* handle)
 	{
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		gchandle.Free();
-		*(int*)e = 0;
+		*(int*)handle = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static MachineHandle* SetMachine(MachineHandle* e, BuzzGUI.Machine t)
+	internal unsafe static MachineHandle* SetMachine(MachineHandle* handle, BuzzGUI.Machine machine)
 	{
 		MachineHandle* result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
-		gchandle.Target = t;
-		result = e;
+		gchandle.Target = machine;
+		result = handle;
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.Machine GetMachine(MachineHandle* e)
+	internal unsafe static BuzzGUI.Machine GetMachine(MachineHandle* handle)
 	{
 		BuzzGUI.Machine result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		result = (BuzzGUI.Machine)gchandle.Target;
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.Machine AccessMachine(MachineHandle* e)
+	internal unsafe static BuzzGUI.Machine AccessMachine(MachineHandle* handle)
 	{
 		BuzzGUI.Machine result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		result = (BuzzGUI.Machine)gchandle.Target;
 		return result;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static ParamWndHandle* AllocParamWndHandle(ParamWndHandle* e)
+	internal unsafe static ParamWndHandle* AllocParamWndHandle(ParamWndHandle* handle)
 	{
 		IntPtr value = (IntPtr)GCHandle.Alloc(null);
-		*(int*)e = value.ToInt32();
-		return e;
+		*(int*)handle = value.ToInt32();
+		return handle;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeParamWndHandle(ParamWndHandle* e)
+	internal unsafe static void FreeParamWndHandle(ParamWndHandle* handle)
 	{
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		gchandle.Free();
-		*(int*)e = 0;
+		*(int*)handle = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static ParamWndHandle* SetParamWnd(ParamWndHandle* e, BuzzGUI.ManagedParamWnd t)
+	internal unsafe static ParamWndHandle* SetParamWnd(ParamWndHandle* handle, BuzzGUI.ManagedParamWnd paramWnd)
 	{
 		ParamWndHandle* result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
-		gchandle.Target = t;
-		result = e;
+		gchandle.Target = paramWnd;
+		result = handle;
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedParamWnd GetParamWnd(ParamWndHandle* e)
+	internal unsafe static BuzzGUI.ManagedParamWnd GetParamWnd(ParamWndHandle* handle)
 	{
 		BuzzGUI.ManagedParamWnd result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		result = (BuzzGUI.ManagedParamWnd)gchandle.Target;
 		return result;
 	}
 
-	internal unsafe static BuzzGUI.ManagedParamWnd AccessParamWnd(ParamWndHandle* e)
+	internal unsafe static BuzzGUI.ManagedParamWnd AccessParamWnd(ParamWndHandle* handle)
 	{
 		BuzzGUI.ManagedParamWnd result;
-		IntPtr value = new IntPtr(*(int*)e);
+		IntPtr value = new IntPtr(*(int*)handle);
 		GCHandle gchandle = (GCHandle)value;
 		result = (BuzzGUI.ManagedParamWnd)gchandle.Target;
 		return result;
