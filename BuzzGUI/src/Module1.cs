@@ -451,89 +451,44 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInDllMain()
 	{
-		int num;
 		// The value uint.MaxValue means that no loader call is in progress. Any other value means
 		// the code is running inside the loader callback.
-		if (Module1.__native_dllmain_reason == uint.MaxValue)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		return (byte)num != 0;
+		return Module1.__native_dllmain_reason != uint.MaxValue;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInProcessAttach()
 	{
 		// A reason of 1 is process attach and a reason of 0 is process detach.
-		return (byte)((Module1.__native_dllmain_reason == 1u) ? 1 : 0) != 0;
+		return Module1.__native_dllmain_reason == 1u;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInProcessDetach()
 	{
-		return (byte)((Module1.__native_dllmain_reason == 0u) ? 1 : 0) != 0;
+		return Module1.__native_dllmain_reason == 0u;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInVcclrit()
 	{
-		int num;
-		if (Module1.__native_vcclrit_reason == uint.MaxValue)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		return (byte)num != 0;
+		return Module1.__native_vcclrit_reason != uint.MaxValue;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsSafeForManagedCode()
 	{
-		int num;
 		if (Module1.__native_dllmain_reason == uint.MaxValue)
 		{
-			num = 0;
+			return true;
 		}
-		else
-		{
-			num = 1;
-		}
-		if ((byte)num == 0)
+		if (Module1.__native_vcclrit_reason != uint.MaxValue)
 		{
 			return true;
 		}
-		int num2;
-		if (Module1.__native_vcclrit_reason == uint.MaxValue)
-		{
-			num2 = 0;
-		}
-		else
-		{
-			num2 = 1;
-		}
-		if ((byte)num2 != 0)
-		{
-			return true;
-		}
-		int num3;
 		// While inside the loader callback, only reasons other than attach or detach count as safe
 		// for managed code.
-		if ((byte)((Module1.__native_dllmain_reason == 1u) ? 1 : 0) == 0 && (byte)((Module1.__native_dllmain_reason == 0u) ? 1 : 0) == 0)
-		{
-			num3 = 1;
-		}
-		else
-		{
-			num3 = 0;
-		}
-		return (byte)num3 != 0;
+		return Module1.__native_dllmain_reason != 1u && Module1.__native_dllmain_reason != 0u;
 	}
 
 	internal unsafe static int NoOpCallback(void* cookie)
@@ -546,18 +501,9 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInitializationNeeded()
 	{
-		int num;
 		// Initialization is needed if the first stage has not run yet, or if the second stage has
 		// not run and native startup is still uninitialized.
-		if (Module1.HasPerProcessStage() && !Module1.isPerProcessInitialized || (Module1.HasNativeStage() && !Module1.isNativeInitialized && Module1.__native_startup_state == __enative_startup_state.__uninitialized))
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		return (byte)num != 0;
+		return Module1.HasPerProcessStage() && !Module1.isPerProcessInitialized || (Module1.HasNativeStage() && !Module1.isNativeInitialized && Module1.__native_startup_state == __enative_startup_state.__uninitialized);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -647,9 +593,9 @@ internal partial class Module1
 		{
 			// The counter is decremented before the exit callbacks run. Only the caller that takes
 			// it to zero runs the final shutdown after them.
-			bool flag = Interlocked.Decrement(ref Module1.initializedDomainCount) == 0;
+			bool isLast = Interlocked.Decrement(ref Module1.initializedDomainCount) == 0;
 			Module1._app_exit_callback();
-			if (flag)
+			if (isLast)
 			{
 				Module1.FinalShutdown();
 			}
@@ -664,9 +610,9 @@ internal partial class Module1
 		{
 			// This undoes the increment done in Initialize. The final shutdown runs only when this
 			// was the last reference.
-			bool num = Interlocked.Decrement(ref Module1.initializedDomainCount) == 0;
+			bool isLast = Interlocked.Decrement(ref Module1.initializedDomainCount) == 0;
 			Module1.UninitializeAppDomain();
-			if (num)
+			if (isLast)
 			{
 				Module1.FinalShutdown();
 			}
@@ -683,9 +629,9 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		// This flag records whether the counter was incremented, so a failure is only cleaned up
+		// This records whether the counter was incremented, so a failure is only cleaned up
 		// when there is something to undo.
-		bool flag = false;
+		bool incremented = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
@@ -699,13 +645,13 @@ internal partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref Module1.initializedDomainCount);
-				flag = true;
+				incremented = true;
 			}
 			Module1.InitializeCore(languageSupport);
 		}
 		catch (Exception ex)
 		{
-			if (flag)
+			if (incremented)
 			{
 				Module1.Cleanup(languageSupport, ex);
 			}
@@ -878,11 +824,10 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
 		// The buffer holds 32 function pointers, which is why the list size is 32. The begin and
 		// end pointers are the same, so the list starts empty.
-		if (Module1.EnsureLock() == flag)
+		if (Module1.EnsureLock())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(void*));
 			Module1.__onexitbegin_m = (void**)Module1._encode_pointer(intPtr.ToPointer());
@@ -896,8 +841,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (Module1.EnsureLock() == flag)
+		if (Module1.EnsureLock())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(void*));
 			// The pointer is stored encoded. Readers must decode it before use.
@@ -945,8 +889,8 @@ internal partial class Module1
 
 	internal unsafe static void _Fac_tidy_m()
 	{
-		int num = 0;
-		bool flag = false;
+		int lockNumber = 0;
+		bool locked = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
@@ -956,10 +900,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				// The lock is entered inside the finally block and the flag is set there, so the
+				// The lock is entered inside the finally block and locked is set there, so the
 				// outer finally releases the lock only if it was actually taken.
-				Module1.EnterLockit(num);
-				flag = true;
+				Module1.EnterLockit(lockNumber);
+				locked = true;
 			}
 			// Nodes are unlinked one at a time under the lock. The list head is advanced before
 			// the current node is deleted, so the link is never read from freed memory.
@@ -972,9 +916,9 @@ internal partial class Module1
 		}
 		finally
 		{
-			if (flag)
+			if (locked)
 			{
-				Module1.ExitLockit(num);
+				Module1.ExitLockit(lockNumber);
 			}
 		}
 	}
@@ -1002,28 +946,28 @@ internal partial class Module1
 		// The node holds one next pointer plus one facet pointer. A null allocation leaves the
 		// list head set to null.
 		std._Fac_node* ptr = (std._Fac_node*)Module1.@new((uint)(2 * sizeof(void*)));
-		bool flag = false;
+		bool initialized = false;
 		std._Fac_node* head;
 		try
 		{
 			if (ptr == null)
 			{
 				head = null;
-				flag = true;
+				initialized = true;
 			}
 			else
 			{
 				*(std._Fac_node**)ptr = Module1._Fac_head;
 				*(std.locale.facet**)((byte*)ptr + sizeof(void*)) = facet;
 				head = ptr;
-				flag = true;
+				initialized = true;
 			}
 		}
 		finally
 		{
 			// The node is freed only if initialising it threw. On success, ownership passes to the
 			// list.
-			if (!flag)
+			if (!initialized)
 			{
 				Module1.delete(ptr);
 			}
@@ -1108,8 +1052,7 @@ internal partial class Module1
 
 	internal unsafe static void GetParameterWindowPlacement(BuzzGUI.CGUIMac* mac, tagWINDOWPLACEMENT* wp)
 	{
-		WindowInteropHelper windowInteropHelper = null;
-		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow);
+		WindowInteropHelper windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow);
 		IntPtr handle = windowInteropHelper.Handle;
 		HWND__* p = (HWND__*)handle.ToPointer();
 		Module1.GetWindowPlacement(p, wp);
@@ -1117,11 +1060,10 @@ internal partial class Module1
 
 	internal unsafe static void SetParameterWindowPlacement(BuzzGUI.CGUIMac* mac, tagWINDOWPLACEMENT* wp)
 	{
-		WindowInteropHelper windowInteropHelper = null;
 		// The WPF window is shown before its handle is read, so the handle exists when the
 		// placement is applied.
 		Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow.Show();
-		windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow);
+		WindowInteropHelper windowInteropHelper = new WindowInteropHelper(Module1.AccessParamWnd((ParamWndHandle*)((nint)mac + 12)).WPFWindow);
 		IntPtr handle = windowInteropHelper.Handle;
 		HWND__* p = (HWND__*)handle.ToPointer();
 		Module1.SetWindowPlacement(p, wp);
@@ -1239,8 +1181,7 @@ internal partial class Module1
 
 	internal unsafe static CGUIMacInterface* AddMachine(BuzzGUI.CGUISong* song, CBuzzMacInterface* pbmi)
 	{
-		CGUIMacInterface* result = BuzzGUI.Global.buzz.song.AddMachine(pbmi);
-		return result;
+		return BuzzGUI.Global.buzz.song.AddMachine(pbmi);
 	}
 
 	internal unsafe static void NotifyLoopChanged(BuzzGUI.CGUISong* song)
