@@ -20,8 +20,7 @@ internal class ManagedGUI
 	public void StartTimer()
 	{
 		Timer= new System.Windows.Threading.DispatcherTimer();
-		System.TimeSpan TT = new System.TimeSpan(0,0,0,0,20);
-		Timer.Interval = TT;
+		Timer.Interval = new System.TimeSpan(0,0,0,0,20);
 		Timer.Tick += new System.EventHandler(TimerTick);
 		Timer.Start();
 	}
@@ -33,7 +32,7 @@ internal class ManagedGUI
 	}
 
 
-	public unsafe void TimerTick(object S, System.EventArgs E)
+	public unsafe void TimerTick(object sender, System.EventArgs e)
 	{
 		double l;
 
@@ -52,7 +51,7 @@ internal class ManagedGUI
 		
 		var g = *pmingain;
 		*pmingain=123;
-		l = System.Math.Log10((double)g)*20;
+		l = System.Math.Log10(g)*20;
 		if (-30 > l)
 			l = -30;
 		if (0 < l)
